@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+namespace UAnimation
+{
+    public enum TweenMode
+    {
+        Once,
+        Loop,
+        PingPong,
+        Clamp,
+        Infinity,
+    }
+}
