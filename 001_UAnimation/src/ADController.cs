@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.Advertisements;
-using XAds.Admob;
+using XAds.GDT;
 using XAds.Mediation;
-using XAds.Unity;
 
 public class ADController
 {
@@ -13,7 +12,7 @@ public class ADController
     public static void Initialize()
     {
         Debug.LogFormat("ADController.Initialize,isSupport = {0}", Advertisement.isSupported);
-        XAdMediation.ActiveBannerAdapter<AdmobBannerAdapter>();
-        XAdMediation.ActiveRewardVideoAdapter<UnityRewardVideoAdapter>();
+        XAdMediation.ActiveBannerAdapter<GDTBannerAdapter>();
+        XAdMediation.ActiveRewardVideoAdapter<GDTRewardVideoAdapter>();
     }
 }

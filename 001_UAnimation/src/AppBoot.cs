@@ -6,7 +6,6 @@ using XLocalize;
 using XAudios;
 using XRedDot;
 using XAds.Mediation;
-using XUGUI;
 using System.Collections.Generic;
 using MS.ULog;
 

@@ -298,7 +298,7 @@ public class AppData {
     /// <returns></returns>
     public static bool HasRewardToBeGet(int chapterIndex) {
         var chapter = AppConfig.GetChapterConfig(chapterIndex);
-        var chestCount = Mathf.CeilToInt((chapter.toLevelIndex - chapter.fromLevelIndex + 1) / 4);
+        var chestCount = Mathf.CeilToInt((chapter.toLevelIndex - chapter.fromLevelIndex + 1) / 4f);
         var starCount = CalculateTotalStar(chapterIndex);
         for (var i = 0; i < chestCount; i++) {
             var requestStar = Mathf.CeilToInt((starCount.totalStar * (i + 1)) / ((float)chestCount));

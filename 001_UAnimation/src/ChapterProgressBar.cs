@@ -37,7 +37,7 @@ public class ChapterProgressBar : MonoBehaviour
                 count += reward.count;
                 AppData.SetToolCount(reward.toolName, count);
             }
-            else if (reward.type == AppConfig.RewardType.Character)
+            else if (reward.type == AppConfig.RewardType.Puzzle)
             {
                 // puzzle 逻辑
                 var count = AppData.GetCharacterPuzzleCount(reward.puzzleID);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using MS.Promise;
 
 public class CharacterShopButton : MonoBehaviour {
 

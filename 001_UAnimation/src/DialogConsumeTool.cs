@@ -54,7 +54,7 @@ public class DialogConsumeTool : MonoBehaviour, IPagePostEnterHandler {
             else if (_actionType == ActionType.ActionWithAD) {
                 XAdMediation.ShowRewardVideo("WatchAnswer", new XAds.Mediation.RewardVideoAdapter.RewardVideoShowOption() {
                     onComplete = (res) => {
-                        if (res == RewardVideoAdapter.RewardVideoShowResult.Ok) {
+                        if (res == RewardVideoAdapter.RewardVideoShowResult.Completed) {
                             _data.onConfirmAction?.Invoke();
                         }
                         else {

@@ -117,9 +117,9 @@ public class PageChapter : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
     public void OnUIFocusChanged(bool focused)
     {
         if (focused) {
-            MS.CommonUtils.AppInputRegister.RegisterKeyEvent(KeyCode.Escape, MS.CommonUtils.KeyboardEventType.Down, OnKeybackDown);
+            MS.CommonUtils.AppInputRegister.RegisterKeyEvent(KeyCode.Escape, MS.CommonUtils.KeyboardEventType.KeyDown, OnKeybackDown);
         } else {
-            MS.CommonUtils.AppInputRegister.UnregisterKeyEvent(KeyCode.Escape, MS.CommonUtils.KeyboardEventType.Down, OnKeybackDown);
+            MS.CommonUtils.AppInputRegister.UnregisterKeyEvent(KeyCode.Escape, MS.CommonUtils.KeyboardEventType.KeyDown, OnKeybackDown);
         }
 
         if (_isMenuDisplayed & focused) {

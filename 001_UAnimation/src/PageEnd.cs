@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using XUI;
+using UAnimation;
 using MS.Task;
 
 public class PageEnd : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
@@ -65,7 +66,7 @@ public class PageEnd : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
         title.transform.localScale = Vector3.one * 5;
         title.Make().ScaleTo(Vector3.one).Ease(UAnimation.Tween.EaseFunc.EaseOutBack).Duration(0.5f).Go();
 
-        starGroup.Set(data.star);
+        starGroup.Set(data.star, 3);
         starGroup.PlayAnimation();
 
         buttonNext.transform.localScale = Vector3.zero;

@@ -161,7 +161,7 @@ public class PageGame : MonoBehaviour, IUIVisibleHandler,
         if (starCount > 0)
         {
             // 已经通关!
-            endStarGroup.Set(starCount, totalStar: 3);
+            endStarGroup.Set(starCount, totalStarCount: 3);
             _stage.maskVisible = true;
 
             // adjust layout

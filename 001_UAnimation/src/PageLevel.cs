@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using XUI;
 
-public class PageLevel : MonoBehaviour, IPagePostEnterHandler
+public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
 {
     public class EnterConfig
     {
@@ -75,7 +75,7 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler
     {
         if (!visible)
         {
-            TutorialController.SetStateActive("PageLevel", state: false);
+            TutorialController.SetStateActive("PageLevel", active: false);
         }
     }
 
@@ -142,6 +142,6 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler
         _starCount.text = starCountInfo2.star + "/" + starCountInfo2.totalStar;
         _starFill.fillAmount = (float)starCountInfo2.star * 1f / (float)starCountInfo2.totalStar;
         _chapterProgressBar.Show(_chapterIndex);
-        TutorialController.SetStateActive("PageLevel", state: true);
+        TutorialController.SetStateActive("PageLevel", active: true);
     }
 }

@@ -146,7 +146,7 @@ public class ReplayUI : MonoBehaviour
 				callback();
 			});
 		}
-		else if (step.stepType == LevelAnswers.StepType.Man && !_stage.MoveManTo(TileIndexFromInt(step.gridIndex), delegate
+		else if (step.stepType == LevelAnswers.StepType.Walk && !_stage.MoveManTo(TileIndexFromInt(step.gridIndex), delegate
 		{
 			callback();
 		}).success)

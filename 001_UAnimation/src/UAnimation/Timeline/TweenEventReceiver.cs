@@ -44,11 +44,11 @@ namespace UAnimation.Timeline {
         }
 
         public void AddListener(string eventName, UnityAction call) {
-            AddListener(eventName, ActionEventType.Active, call);
+            AddListener(eventName, ActionEventType.OnActive, call);
         }
 
         public void RemoveListener(string eventName, UnityAction call) {
-            RemoveListener(eventName, ActionEventType.Active, call);
+            RemoveListener(eventName, ActionEventType.OnActive, call);
         }
 
         public void FireActive(string eventName) {
@@ -57,7 +57,7 @@ namespace UAnimation.Timeline {
             }
             foreach (var action in _actions.values) {
                 if (action.actionID == eventName) {
-                    action.EnsureEvent(ActionEventType.Active).Invoke();
+                    action.EnsureEvent(ActionEventType.OnActive).Invoke();
                     return;
                 }
             }
@@ -69,7 +69,7 @@ namespace UAnimation.Timeline {
             }
             foreach (var action in _actions.values) {
                 if (action.actionID == eventName) {
-                    action.EnsureEvent(ActionEventType.Deactive).Invoke();
+                    action.EnsureEvent(ActionEventType.OnDeactive).Invoke();
                     return;
                 }
             }
