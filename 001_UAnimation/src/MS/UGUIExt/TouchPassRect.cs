@@ -1,0 +1,35 @@
+using UnityEngine;
+
+namespace MS.UGUIExt
+{
+    /// <summary>
+    /// A rect of size around this object's position (world units) that lets taps through a tutorial
+    /// mask. Without a size it takes its RectTransform's.
+    /// Views set: _size ([w,h]).
+    /// </summary>
+    public class TouchPassRect : MonoBehaviour
+    {
+        [SerializeField] private Vector2 _size;
+
+        public Vector2 size
+        {
+            get { return _size; }
+            set { _size = value; }
+        }
+
+        void Awake()
+        {
+            var rt = transform as RectTransform;
+            if (_size == Vector2.zero && rt)
+            {
+                _size = rt.rect.size;
+            }
+        }
+
+        internal bool Contains(Vector3 worldPoint)
+        {
+            var d = worldPoint - transform.position;
+            return Mathf.Abs(d.x) <= _size.x / 2f && Mathf.Abs(d.y) <= _size.y / 2f;
+        }
+    }
+}

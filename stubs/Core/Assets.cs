@@ -1,0 +1,294 @@
+// Stand-in for Unity's asset types, Resources and AssetBundle over the Assets/ folder (headless; see README).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Text or bytes of a .txt, .json, .csv or .bytes file.
+    /// </summary>
+    public class TextAsset : Object
+    {
+        internal byte[] _bytes;
+
+        public string text
+        {
+            get { return Encoding.UTF8.GetString(_bytes); }
+        }
+
+        public byte[] bytes
+        {
+            get { return _bytes; }
+        }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width
+        {
+            get { return 100; }
+        }
+
+        public virtual int height
+        {
+            get { return 100; }
+        }
+    }
+
+    public class Texture2D : Texture
+    {
+    }
+
+    /// <summary>
+    /// A blank 100x100 sprite: one quad around its centre.
+    /// </summary>
+    public class Sprite : Object
+    {
+        internal Texture2D _texture;
+
+        public Rect rect
+        {
+            get { return new Rect(0, 0, 100, 100); }
+        }
+
+        public Texture texture
+        {
+            get { return _texture; }
+        }
+
+        public Vector2[] vertices
+        {
+            get { return new[] { new Vector2(-50, -50), new Vector2(-50, 50), new Vector2(50, 50), new Vector2(50, -50) }; }
+        }
+
+        public Vector2[] uv
+        {
+            get { return new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) }; }
+        }
+
+        public ushort[] triangles
+        {
+            get { return new ushort[] { 0, 1, 2, 2, 3, 0 }; }
+        }
+    }
+
+    public class Material : Object
+    {
+    }
+
+    public class AudioClip : Object
+    {
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+    }
+
+    public class Font : Object
+    {
+    }
+
+    /// <summary>
+    /// Loads from Assets/Resources.
+    /// </summary>
+    public static class Resources
+    {
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        /// <summary>
+        /// "Assets/Resources/path" with any extension that exists.
+        /// </summary>
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var assetPath = "Assets/Resources/" + path;
+            var full = Assets.FullPath(assetPath);
+            var dir = Path.GetDirectoryName(full);
+            if (Directory.Exists(dir))
+            {
+                var file = Directory.GetFiles(dir, Path.GetFileName(full) + ".*").Where(f => !f.EndsWith(".meta")).OrderBy(f => f).FirstOrDefault();
+                if (file != null)
+                {
+                    assetPath += Path.GetExtension(file);
+                }
+            }
+            return Assets.Load(assetPath, systemTypeInstance);
+        }
+    }
+
+    /// <summary>
+    /// A bundle file written by BuildPipeline: the paths of its assets, loaded through the asset reader.
+    /// </summary>
+    public class AssetBundle : Object
+    {
+        internal List<string> _paths = new List<string>();
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path))
+            {
+                Debug.LogError("Unable to open archive file: " + path);
+                return null;
+            }
+            var bundle = new AssetBundle { _name = Path.GetFileName(path) };
+            foreach (var a in JObject.Parse(File.ReadAllText(path))["assets"])
+            {
+                bundle._paths.Add((string)a["path"]);
+            }
+            return bundle;
+        }
+
+        /// <summary>
+        /// Done on a later frame.
+        /// </summary>
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
+        {
+            var request = new AssetBundleCreateRequest { _assetBundle = LoadFromFile(path) };
+            Engine._pendingOperations.Add(request);
+            return request;
+        }
+
+        string Find(string name)
+        {
+            return _paths.Find(p => string.Equals(p, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public bool Contains(string name)
+        {
+            return Find(name) != null;
+        }
+
+        public string[] GetAllAssetNames()
+        {
+            return _paths.Select(p => p.ToLowerInvariant()).ToArray();
+        }
+
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            return (T)LoadAsset(name, typeof(T));
+        }
+
+        public Object LoadAsset(string name, Type type)
+        {
+            var path = Find(name);
+            return path == null ? null : Assets.Load(path, type);
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            _destroyed = true;
+        }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        internal AssetBundle _assetBundle;
+
+        public AssetBundle assetBundle
+        {
+            get { return isDone ? _assetBundle : null; }
+        }
+    }
+
+    /// <summary>
+    /// The asset reader: text files, views, and blank placeholders for art, audio and the like.
+    /// </summary>
+    internal static class Assets
+    {
+        static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
+        static readonly string[] _textExtensions = { ".txt", ".json", ".csv", ".bytes" };
+
+        internal static string FullPath(string assetPath)
+        {
+            return Path.Combine(Path.GetDirectoryName(Engine.assetsRoot), assetPath);
+        }
+
+        internal static void Clear()
+        {
+            _loaded.Clear();
+        }
+
+        /// <summary>
+        /// The asset at "Assets/..." as the asked type; the same instance for the same path.
+        /// </summary>
+        internal static Object Load(string path, Type type)
+        {
+            var ext = Path.GetExtension(path).ToLowerInvariant();
+            var full = FullPath(path);
+            bool text = _textExtensions.Contains(ext), view = ext == ".prefab" || ext == ".asset" || ext == ".playable" || ext == ".unity";
+            if ((text || view) && !File.Exists(full) && !(ext == ".asset" && IsPlaceholder(type)))
+            {
+                return null;
+            }
+            if (text)
+            {
+                return Cached(path, () => new TextAsset { _name = Path.GetFileNameWithoutExtension(path), _bytes = File.ReadAllBytes(full) }, type);
+            }
+            if (ext == ".prefab")
+            {
+                var root = (GameObject)Cached(path, () => ViewLoader.LoadPrefab(path), typeof(GameObject));
+                return root == null || type.IsInstanceOfType(root) ? root : typeof(Component).IsAssignableFrom(type) ? root.GetComponent(type) : null;
+            }
+            if ((ext == ".asset" || ext == ".playable") && !IsPlaceholder(type))
+            {
+                return Cached(path, () => ViewLoader.LoadScriptable(path), type);
+            }
+            if (type == typeof(Texture))
+            {
+                type = typeof(Texture2D);
+            }
+            if (type == typeof(Object))
+            {
+                type = ext == ".mp3" || ext == ".wav" || ext == ".ogg" ? typeof(AudioClip) : ext == ".controller" ? typeof(RuntimeAnimatorController) : ext == ".mat" ? typeof(Material) : ext == ".ttf" || ext == ".otf" ? typeof(Font) : typeof(Texture2D);
+            }
+            if (!IsPlaceholder(type))
+            {
+                return null;
+            }
+            return Cached(path + "|" + type.Name, () =>
+            {
+                var o = (Object)Activator.CreateInstance(type, true);
+                o._name = path;
+                if (o is Sprite s)
+                {
+                    s._texture = (Texture2D)Load(path, typeof(Texture2D));
+                }
+                return o;
+            }, type);
+        }
+
+        static bool IsPlaceholder(Type type)
+        {
+            return type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(AudioClip) || type == typeof(RuntimeAnimatorController) || type == typeof(Material) || type == typeof(Font);
+        }
+
+        static Object Cached(string key, Func<Object> make, Type type)
+        {
+            if (!_loaded.TryGetValue(key, out var o) || !o)
+            {
+                o = make();
+                _loaded[key] = o;
+            }
+            return o != null && type.IsInstanceOfType(o) ? o : null;
+        }
+
+        /// <summary>
+        /// Registers an asset before its fields are read, so that views referring to each other load once.
+        /// </summary>
+        internal static void Register(string path, Object asset)
+        {
+            _loaded[path] = asset;
+        }
+    }
+}

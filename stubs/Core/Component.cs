@@ -1,0 +1,261 @@
+// Stand-in for Unity's UnityEngine.Component, Behaviour, MonoBehaviour, ScriptableObject and coroutines (headless; see README).
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A part attached to a GameObject.
+    /// </summary>
+    public class Component : Object
+    {
+        internal GameObject _gameObject;
+
+        public GameObject gameObject
+        {
+            get { return _gameObject; }
+        }
+
+        public Transform transform
+        {
+            get { return _gameObject.transform; }
+        }
+
+        public string tag
+        {
+            get { return _gameObject.tag; }
+            set { _gameObject.tag = value; }
+        }
+
+        internal override string GetName()
+        {
+            return _gameObject._name;
+        }
+
+        internal override void SetName(string value)
+        {
+            _gameObject._name = value;
+        }
+
+        public T GetComponent<T>()
+        {
+            return _gameObject.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return _gameObject.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return _gameObject.GetComponents<T>();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return _gameObject.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return _gameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return _gameObject.GetComponentInParent<T>();
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            return _gameObject.GetComponentsInParent<T>(includeInactive);
+        }
+
+        internal override void DestroyNow()
+        {
+            if (!_destroyed && !(this is Transform))
+            {
+                Life.DestroyComponent(this);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A component that can be enabled and disabled.
+    /// </summary>
+    public class Behaviour : Component
+    {
+        internal bool _enabled = true;
+
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled != value)
+                {
+                    _enabled = value;
+                    Life.RefreshComponent(this);
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return _enabled && _gameObject.activeInHierarchy; }
+        }
+    }
+
+    /// <summary>
+    /// Base of scripts; its messages (Awake, Start, Update...) are found by name.
+    /// </summary>
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool _awoken;
+        internal bool _live;
+        internal bool _started;
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (!_gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            var co = new Coroutine(this, routine);
+            Engine._coroutines.Add(co);
+            co.Resume();
+            return co;
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+            {
+                routine.done = true;
+            }
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (var co in Engine._coroutines)
+            {
+                if (co.owner == this && co.Holds(routine))
+                {
+                    co.done = true;
+                }
+            }
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (var co in Engine._coroutines)
+            {
+                if (co.owner == this)
+                {
+                    co.done = true;
+                }
+            }
+        }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+    }
+
+    /// <summary>
+    /// A data asset not attached to a GameObject.
+    /// </summary>
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.Loaded();
+            return so;
+        }
+
+        internal void Loaded()
+        {
+            Life.Send(this, "Awake");
+            Life.Send(this, "OnEnable");
+        }
+    }
+
+    /// <summary>
+    /// Base of the values a coroutine may yield to wait.
+    /// </summary>
+    public class YieldInstruction
+    {
+    }
+
+    /// <summary>
+    /// Resumes the coroutine after the given seconds of game time.
+    /// </summary>
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float _seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            _seconds = seconds;
+        }
+    }
+
+    /// <summary>
+    /// Resumes the coroutine at the end of the frame.
+    /// </summary>
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    /// <summary>
+    /// An operation finished on a later frame; coroutines may wait for it.
+    /// </summary>
+    public class AsyncOperation : YieldInstruction
+    {
+        bool _isDone;
+        Action<AsyncOperation> _completed;
+
+        public bool isDone
+        {
+            get { return _isDone; }
+        }
+
+        public float progress
+        {
+            get { return _isDone ? 1 : 0; }
+        }
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (_isDone)
+                {
+                    value(this);
+                }
+                else
+                {
+                    _completed += value;
+                }
+            }
+            remove { _completed -= value; }
+        }
+
+        internal void Finish()
+        {
+            _isDone = true;
+            var c = _completed;
+            _completed = null;
+            c?.Invoke(this);
+        }
+    }
+}

@@ -1,0 +1,101 @@
+// Stand-in for Unity's UnityEngine.Coroutine (headless; see README).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A running coroutine; resumed by the frame loop as its yielded value says.
+    /// </summary>
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal bool done;
+        readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        double _resumeTime;
+        int _resumeFrame;
+        bool _endOfFrame;
+        object _waitFor;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            _stack.Push(routine);
+        }
+
+        internal bool Holds(IEnumerator routine)
+        {
+            return _stack.Contains(routine);
+        }
+
+        /// <summary>
+        /// Whether the coroutine may go on now (endOfFrame: at the frame's end).
+        /// </summary>
+        internal bool Ready(bool endOfFrame)
+        {
+            if (done || endOfFrame != _endOfFrame || Time.frameCount < _resumeFrame || Time._time + 1e-6 < _resumeTime)
+            {
+                return false;
+            }
+            if (_waitFor is Coroutine co)
+            {
+                return co.done;
+            }
+            if (_waitFor is AsyncOperation op)
+            {
+                return op.isDone;
+            }
+            return true;
+        }
+
+        internal void Resume()
+        {
+            _endOfFrame = false;
+            _waitFor = null;
+            _resumeTime = 0;
+            while (!done)
+            {
+                var top = _stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    done = true;
+                    return;
+                }
+                if (!moved)
+                {
+                    _stack.Pop();
+                    done = _stack.Count == 0;
+                    continue;
+                }
+                var y = top.Current;
+                if (y is IEnumerator nested)
+                {
+                    _stack.Push(nested);
+                    continue;
+                }
+                _resumeFrame = Time.frameCount + 1;
+                if (y is WaitForSeconds w)
+                {
+                    _resumeTime = Time._time + w._seconds;
+                }
+                else if (y is WaitForEndOfFrame)
+                {
+                    _endOfFrame = true;
+                    _resumeFrame = Time.frameCount;
+                }
+                else
+                {
+                    _waitFor = y;
+                }
+                return;
+            }
+        }
+    }
+}

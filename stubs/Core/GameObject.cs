@@ -1,0 +1,305 @@
+// Stand-in for Unity's UnityEngine.GameObject (headless; see README).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A node of the scene tree holding a Transform and components.
+    /// </summary>
+    public class GameObject : Object
+    {
+        internal List<Component> _components = new List<Component>();
+        internal bool _activeSelf = true;
+        internal bool _isAsset;
+        internal bool _dontDestroy;
+        Transform _transform;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, false, false)
+        {
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (var t in components)
+            {
+                AddComponent(t);
+            }
+        }
+
+        internal GameObject(string name, bool isAsset, bool rect)
+        {
+            _name = name;
+            _isAsset = isAsset;
+            SetTransform(rect ? new RectTransform() : new Transform());
+            if (!isAsset)
+            {
+                Engine._roots.Add(_transform);
+            }
+        }
+
+        internal void SetTransform(Transform t)
+        {
+            if (_transform != null)
+            {
+                t.CopyFrom(_transform);
+                _components.Remove(_transform);
+            }
+            t._gameObject = this;
+            _transform = t;
+            _components.Insert(0, t);
+        }
+
+        public Transform transform
+        {
+            get { return _transform; }
+        }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public string tag { get; set; } = "Untagged";
+
+        public int layer { get; set; }
+
+        public bool CompareTag(string tag)
+        {
+            return this.tag == tag;
+        }
+
+        public bool activeSelf
+        {
+            get { return _activeSelf; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (_isAsset || _destroyed)
+                {
+                    return false;
+                }
+                for (var t = _transform; t != null; t = t._parent)
+                {
+                    if (!t._gameObject._activeSelf)
+                    {
+                        return false;
+                    }
+                }
+                return true;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (_activeSelf == value)
+            {
+                return;
+            }
+            _activeSelf = value;
+            Life.Refresh(this);
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(RectTransform) || componentType == typeof(Transform))
+            {
+                if (componentType == typeof(RectTransform) && !(_transform is RectTransform))
+                {
+                    SetTransform(new RectTransform());
+                }
+                return _transform;
+            }
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(r.m_Type0) == null)
+                {
+                    AddComponent(r.m_Type0);
+                }
+            }
+            var c = (Component)Activator.CreateInstance(componentType, true);
+            c._gameObject = this;
+            _components.Add(c);
+            Life.RefreshComponent(c);
+            return c;
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in _components)
+            {
+                if (type.IsInstanceOfType(c) && c)
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            CollectComponents(typeof(T), list, false, false);
+            return list.ToArray();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            var list = new List<Component>();
+            CollectComponents(type, list, false, false);
+            return list.ToArray();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        {
+            var list = new List<Component>();
+            CollectComponents(type, list, true, includeInactive);
+            return list.Count > 0 ? list[0] : null;
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            CollectComponents(typeof(T), list, true, includeInactive);
+            return list.ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return (T)(object)GetComponentInParent(typeof(T));
+        }
+
+        public Component GetComponentInParent(Type type)
+        {
+            for (var t = _transform; t != null; t = t._parent)
+            {
+                if (t._gameObject.activeInHierarchy || t._gameObject._isAsset)
+                {
+                    var c = t._gameObject.GetComponent(type);
+                    if (c)
+                    {
+                        return c;
+                    }
+                }
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (var t = _transform; t != null; t = t._parent)
+            {
+                if (includeInactive || t._gameObject.activeInHierarchy || t._gameObject._isAsset)
+                {
+                    t._gameObject.CollectComponents(typeof(T), list, false, false);
+                }
+            }
+            return list.ToArray();
+        }
+
+        internal void CollectComponents<T>(Type type, List<T> list, bool children, bool includeInactive)
+        {
+            if (children && !includeInactive && !(_isAsset ? _activeSelf : activeInHierarchy))
+            {
+                return;
+            }
+            foreach (var c in _components)
+            {
+                if (type.IsInstanceOfType(c) && c)
+                {
+                    list.Add((T)(object)c);
+                }
+            }
+            if (children)
+            {
+                foreach (var child in _transform._children)
+                {
+                    child._gameObject.CollectComponents(type, list, true, includeInactive);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The active scene object with that name, or at that path ("A/B").
+        /// </summary>
+        public static GameObject Find(string name)
+        {
+            foreach (var go in Engine.AllObjects())
+            {
+                if (go.activeInHierarchy && (name.Contains("/") ? ("/" + Engine.PathOf(go)).EndsWith("/" + name.TrimStart('/')) : go._name == name))
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            foreach (var go in Engine.AllObjects())
+            {
+                if (go.activeInHierarchy && go.tag == tag)
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return FindWithTag(tag);
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            var list = new List<GameObject>();
+            foreach (var go in Engine.AllObjects())
+            {
+                if (go.activeInHierarchy && go.tag == tag)
+                {
+                    list.Add(go);
+                }
+            }
+            return list.ToArray();
+        }
+
+        internal override void DestroyNow()
+        {
+            if (_destroyed)
+            {
+                return;
+            }
+            Life.DestroyTree(this);
+        }
+    }
+}

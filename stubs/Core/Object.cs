@@ -1,0 +1,190 @@
+// Stand-in for Unity's UnityEngine.Object (headless; see README).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Flags that keep an object out of saving or the hierarchy; stored only.
+    /// </summary>
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        HideInInspector = 2,
+        DontSaveInEditor = 4,
+        NotEditable = 8,
+        DontSaveInBuild = 16,
+        DontUnloadUnusedAsset = 32,
+        DontSave = 52,
+        HideAndDontSave = 61,
+    }
+
+    /// <summary>
+    /// Base of everything Unity references; a destroyed object equals null.
+    /// </summary>
+    public class Object
+    {
+        internal bool _destroyed;
+        internal string _name = "";
+
+        public string name
+        {
+            get { return GetName(); }
+            set { SetName(value); }
+        }
+
+        public HideFlags hideFlags { get; set; }
+
+        internal virtual string GetName()
+        {
+            return _name;
+        }
+
+        internal virtual void SetName(string value)
+        {
+            _name = value;
+        }
+
+        public int GetInstanceID()
+        {
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+        }
+
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
+        public override bool Equals(object other)
+        {
+            return other == null ? !this : other is Object o && this == o;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public static implicit operator bool(Object exists)
+        {
+            return !ReferenceEquals(exists, null) && !exists._destroyed;
+        }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xAlive = x, yAlive = y;
+            if (!xAlive || !yAlive)
+            {
+                return !xAlive && !yAlive;
+            }
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y)
+        {
+            return !(x == y);
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Cloner.Clone(original, null, false);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, false);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, worldPositionStays);
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            return Cloner.Clone(original, null, false);
+        }
+
+        public static Object Instantiate(Object original, Transform parent)
+        {
+            return Cloner.Clone(original, parent, false);
+        }
+
+        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
+        {
+            return Cloner.Clone(original, parent, worldPositionStays);
+        }
+
+        /// <summary>
+        /// Destroys the object at the end of the current frame.
+        /// </summary>
+        public static void Destroy(Object obj)
+        {
+            if (obj && !Engine._pendingDestroy.Contains(obj))
+            {
+                Engine._pendingDestroy.Add(obj);
+            }
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj)
+            {
+                obj.DestroyNow();
+            }
+        }
+
+        internal virtual void DestroyNow()
+        {
+            _destroyed = true;
+        }
+
+        /// <summary>
+        /// Keeps the root of the object's tree across scene loads.
+        /// </summary>
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go)
+            {
+                go.transform.root.gameObject._dontDestroy = true;
+            }
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (var go in Engine.AllObjects())
+            {
+                if (go.activeInHierarchy)
+                {
+                    var c = go.GetComponent(type);
+                    if (c)
+                    {
+                        return c;
+                    }
+                }
+            }
+            return null;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var list = new List<T>();
+            foreach (var go in Engine.AllObjects())
+            {
+                if (go.activeInHierarchy)
+                {
+                    list.AddRange(go.GetComponents<T>());
+                }
+            }
+            return list.ToArray();
+        }
+    }
+}

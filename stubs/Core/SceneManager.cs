@@ -1,0 +1,76 @@
+// Stand-in for Unity's UnityEngine.SceneManagement (headless; see README).
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode
+    {
+        Single = 0,
+        Additive = 1,
+    }
+
+    /// <summary>
+    /// A loaded scene, known by its name.
+    /// </summary>
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+
+    /// <summary>
+    /// Loads the scene view Assets/Game/Scenes/&lt;name&gt;.unity.
+    /// </summary>
+    public static class SceneManager
+    {
+        static Scene _active;
+
+        public static Scene GetActiveScene()
+        {
+            return _active;
+        }
+
+        public static void LoadScene(string sceneName)
+        {
+            LoadScene(sceneName, LoadSceneMode.Single);
+        }
+
+        /// <summary>
+        /// Loads at once: in Single mode the objects before end (DontDestroyOnLoad ones stay); the new objects wake (Awake, OnEnable).
+        /// </summary>
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            var path = "Assets/Game/Scenes/" + sceneName + ".unity";
+            if (!System.IO.File.Exists(Assets.FullPath(path)))
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                return;
+            }
+            if (mode == LoadSceneMode.Single)
+            {
+                foreach (var t in Engine._roots.ToArray())
+                {
+                    if (!t._gameObject._dontDestroy)
+                    {
+                        Object.DestroyImmediate(t._gameObject);
+                    }
+                }
+                _active = new Scene { name = sceneName };
+            }
+            var roots = ViewLoader.LoadScene(path);
+            foreach (var go in roots)
+            {
+                Cloner.SetAsset(go, false);
+                Engine._roots.Add(go.transform);
+            }
+            foreach (var go in roots)
+            {
+                Life.Refresh(go);
+            }
+        }
+
+        internal static void Reset()
+        {
+            _active = default;
+        }
+    }
+}

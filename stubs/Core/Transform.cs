@@ -1,0 +1,303 @@
+// Stand-in for Unity's UnityEngine.Transform and RectTransform (headless; see README).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Position, rotation and scale of an object, and its place in the tree.
+    /// </summary>
+    public class Transform : Component, IEnumerable
+    {
+        internal Vector3 _localPosition;
+        internal Quaternion _localRotation = Quaternion.identity;
+        internal Vector3 _localScale = Vector3.one;
+        internal Transform _parent;
+        internal List<Transform> _children = new List<Transform>();
+
+        internal virtual void CopyFrom(Transform t)
+        {
+            _localPosition = t._localPosition;
+            _localRotation = t._localRotation;
+            _localScale = t._localScale;
+            _parent = t._parent;
+            _children = t._children;
+            foreach (var c in _children)
+            {
+                c._parent = this;
+            }
+            var siblings = Siblings(t);
+            int i = siblings.IndexOf(t);
+            if (i >= 0)
+            {
+                siblings[i] = this;
+            }
+        }
+
+        static List<Transform> Siblings(Transform t)
+        {
+            return t._parent != null ? t._parent._children : Engine._roots;
+        }
+
+        public Vector3 localPosition
+        {
+            get { return _localPosition; }
+            set { _localPosition = value; }
+        }
+
+        public Quaternion localRotation
+        {
+            get { return _localRotation; }
+            set { _localRotation = value; }
+        }
+
+        public Vector3 localScale
+        {
+            get { return _localScale; }
+            set { _localScale = value; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return _localRotation.eulerAngles; }
+            set { _localRotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 position
+        {
+            get { return _parent == null ? _localPosition : _parent.localToWorldMatrix.MultiplyPoint3x4(_localPosition); }
+            set { _localPosition = _parent == null ? value : _parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+        }
+
+        public Vector3 lossyScale
+        {
+            get { return _parent == null ? _localScale : Mul(_parent.lossyScale, _localScale); }
+        }
+
+        static Vector3 Mul(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        }
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                var m = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
+                return _parent == null ? m : _parent.localToWorldMatrix * m;
+            }
+        }
+
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get { return localToWorldMatrix.inverse; }
+        }
+
+        public Vector3 TransformPoint(Vector3 position)
+        {
+            return localToWorldMatrix.MultiplyPoint3x4(position);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 position)
+        {
+            return worldToLocalMatrix.MultiplyPoint3x4(position);
+        }
+
+        public Transform parent
+        {
+            get { return _parent; }
+            set { SetParent(value, true); }
+        }
+
+        public Transform root
+        {
+            get { return _parent == null ? this : _parent.root; }
+        }
+
+        public int childCount
+        {
+            get { return _children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            return _children[index];
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return new List<Transform>(_children).GetEnumerator();
+        }
+
+        public bool IsChildOf(Transform parent)
+        {
+            for (var t = this; t != null; t = t._parent)
+            {
+                if (t == parent)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The descendant at the path "A/B" (inactive ones too), or null.
+        /// </summary>
+        public Transform Find(string n)
+        {
+            var t = this;
+            foreach (var part in n.Split('/'))
+            {
+                t = t._children.Find(c => c._gameObject._name == part);
+                if (t == null)
+                {
+                    return null;
+                }
+            }
+            return t;
+        }
+
+        public void SetParent(Transform parent)
+        {
+            SetParent(parent, true);
+        }
+
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if (parent == _parent)
+            {
+                return;
+            }
+            var go = _gameObject;
+            bool wasActive = go.activeInHierarchy;
+            Matrix4x4 world = default;
+            Quaternion worldRotation = default;
+            Vector3 scale = default;
+            if (worldPositionStays)
+            {
+                world = localToWorldMatrix;
+                worldRotation = rotation;
+                scale = lossyScale;
+            }
+            if (_parent != null || !go._isAsset)
+            {
+                Siblings(this).Remove(this);
+            }
+            _parent = parent;
+            if (parent != null || !go._isAsset)
+            {
+                Siblings(this).Add(this);
+            }
+            if (worldPositionStays)
+            {
+                _localPosition = parent == null ? world.MultiplyPoint3x4(Vector3.zero) : parent.worldToLocalMatrix.MultiplyPoint3x4(world.MultiplyPoint3x4(Vector3.zero));
+                rotation = worldRotation;
+                var ps = parent == null ? Vector3.one : parent.lossyScale;
+                _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            if (wasActive != go.activeInHierarchy)
+            {
+                Life.Refresh(go);
+            }
+        }
+
+        static float Div(float a, float b)
+        {
+            return b == 0 ? a : a / b;
+        }
+
+        public int GetSiblingIndex()
+        {
+            return Siblings(this).IndexOf(this);
+        }
+
+        public void SetSiblingIndex(int index)
+        {
+            var s = Siblings(this);
+            s.Remove(this);
+            s.Insert(Mathf.Clamp(index, 0, s.Count), this);
+        }
+
+        public void SetAsFirstSibling()
+        {
+            SetSiblingIndex(0);
+        }
+
+        public void SetAsLastSibling()
+        {
+            SetSiblingIndex(int.MaxValue);
+        }
+    }
+
+    /// <summary>
+    /// A UI Transform kept plain: anchoredPosition is the local x/y, rect is sizeDelta around the pivot.
+    /// </summary>
+    public sealed class RectTransform : Transform
+    {
+        public enum Axis
+        {
+            Horizontal = 0,
+            Vertical = 1,
+        }
+
+        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchoredPosition
+        {
+            get { return new Vector2(_localPosition.x, _localPosition.y); }
+            set { _localPosition = new Vector3(value.x, value.y, _localPosition.z); }
+        }
+
+        public Rect rect
+        {
+            get
+            {
+                var size = sizeDelta;
+                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+            }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            var s = sizeDelta;
+            if (axis == Axis.Horizontal)
+            {
+                s.x = size;
+            }
+            else
+            {
+                s.y = size;
+            }
+            sizeDelta = s;
+        }
+
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            var r = rect;
+            var m = localToWorldMatrix;
+            fourCornersArray[0] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMin, 0));
+            fourCornersArray[1] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMax, 0));
+            fourCornersArray[2] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax, 0));
+            fourCornersArray[3] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMin, 0));
+        }
+    }
+}

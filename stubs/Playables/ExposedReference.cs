@@ -1,0 +1,40 @@
+// Stand-in for Unity's UnityEngine.ExposedReference<T> and IExposedPropertyTable (headless; see README).
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A table of objects by name, that an asset's exposed references resolve against (a PlayableDirector).
+    /// </summary>
+    public interface IExposedPropertyTable
+    {
+        Object GetReferenceValue(string id, out bool idValid);
+    }
+
+    /// <summary>
+    /// A reference from an asset to a scene object, by name in the resolving table.
+    /// Views set: exposedName (the name in the director's exposedReferences), defaultValue.
+    /// </summary>
+    [Serializable]
+    public struct ExposedReference<T> where T : Object
+    {
+        public string exposedName;
+        public Object defaultValue;
+
+        /// <summary>
+        /// The table's object of that name, or defaultValue when the table has none.
+        /// </summary>
+        public T Resolve(IExposedPropertyTable resolver)
+        {
+            if (resolver != null)
+            {
+                var value = resolver.GetReferenceValue(exposedName, out bool valid);
+                if (valid)
+                {
+                    return value as T;
+                }
+            }
+            return defaultValue as T;
+        }
+    }
+}
