@@ -90,7 +90,7 @@ namespace UnityEngine
         /// <summary>
         /// The `screen` listing: one line per active object that shows something or holds something shown,
         /// indented two spaces a level: name, then "text", sprite name, fill=F (when below 1), #RRGGBBAA
-        /// (when not white), anim=STATE, and @(x,y), the screen point of its centre.
+        /// (when not white), anim=STATE with the animator's controller, and @(x,y), the screen point of its centre.
         /// </summary>
         public static string DescribeScreen()
         {
@@ -162,6 +162,7 @@ namespace UnityEngine
                 else if (c is Animator a && a.enabled && a.state != null)
                 {
                     sb.Append(" anim=").Append(a.state);
+                    AppendName(sb, a.runtimeAnimatorController);
                 }
             }
             if (!shows)

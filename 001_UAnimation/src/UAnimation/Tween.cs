@@ -221,9 +221,22 @@ namespace UAnimation
 			_runner.Remove(this);
 		}
 
+		/// <summary>
+		/// The object went inactive: the tween stops, and one that has an end (Once, Clamp) is
+		/// put at its end first, so that nothing stays half way.
+		/// </summary>
 		internal void OnDisable()
 		{
+			bool running = _running;
 			Stop();
+			if (!running || _mode == TweenMode.Loop || _mode == TweenMode.PingPong || _mode == TweenMode.Infinity)
+				return;
+			if (!_begun)
+			{
+				Begin();
+			}
+			Apply(1);
+			if (_mode == TweenMode.Once && _onComplete != null) _onComplete();
 		}
 
 		internal void Destroy()

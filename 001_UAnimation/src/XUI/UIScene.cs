@@ -109,15 +109,19 @@ namespace XUI
         }
 
         /// <summary>
-        /// Takes the top page out.
+        /// Takes the top page out; the page under it is entered again.
         /// </summary>
         public void BackAsync()
         {
-            Run(() => TakeOut(_stack[_stack.Count - 1]));
+            Run(() =>
+            {
+                TakeOut(_stack[_stack.Count - 1]);
+                Reenter();
+            });
         }
 
         /// <summary>
-        /// Takes out the pages above the named one.
+        /// Takes out the pages above the named one, which is entered again.
         /// </summary>
         public void BackUntilAsync(string pageName)
         {
@@ -125,7 +129,17 @@ namespace XUI
             {
                 int index = _stack.IndexOf(GetPage(pageName)) + 1;
                 TakeOut(_stack.GetRange(index, _stack.Count - index).ToArray());
+                Reenter();
             });
+        }
+
+        /// <summary>
+        /// Going back enters the page now on top again: its PostEnter handlers run with no userData.
+        /// </summary>
+        private void Reenter()
+        {
+            var ctx = new PageTranscationContext();
+            Send<IPagePostEnterHandler>(_stack[_stack.Count - 1], h => h.OnPagePostEnter(ctx));
         }
 
         private void TakeOut(params GameObject[] pages)
