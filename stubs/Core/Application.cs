@@ -138,11 +138,6 @@ namespace UnityEngine
             Write("", message?.ToString() ?? "Null", "", LogType.Log);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             Log(string.Format(format, args));
@@ -177,11 +172,6 @@ namespace UnityEngine
         {
             LogException(exception);
         }
-
-        public static void LogAssertion(object message)
-        {
-            Write("Error: ", message?.ToString() ?? "Null", "", LogType.Assert);
-        }
     }
 
     /// <summary>
@@ -197,17 +187,7 @@ namespace UnityEngine
             get { return Engine.frameTime; }
         }
 
-        public static float unscaledDeltaTime
-        {
-            get { return Engine.frameTime; }
-        }
-
         public static float time
-        {
-            get { return (float)_time; }
-        }
-
-        public static float unscaledTime
         {
             get { return (float)_time; }
         }
@@ -215,11 +195,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup
         {
             get { return (float)_time; }
-        }
-
-        public static int frameCount
-        {
-            get { return _frameCount; }
         }
     }
 
@@ -242,10 +217,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Return = 13,
         Escape = 27,
-        Space = 32,
     }
 
     /// <summary>
@@ -274,11 +246,6 @@ namespace UnityEngine
         public static int Range(int minInclusive, int maxExclusive)
         {
             return maxExclusive <= minInclusive ? minInclusive : _random.Next(minInclusive, maxExclusive);
-        }
-
-        public static float Range(float minInclusive, float maxInclusive)
-        {
-            return minInclusive + (float)_random.NextDouble() * (maxInclusive - minInclusive);
         }
 
         public static float value

@@ -28,15 +28,6 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width
-        {
-            get { return 100; }
-        }
-
-        public virtual int height
-        {
-            get { return 100; }
-        }
     }
 
     public class Texture2D : Texture
@@ -88,10 +79,6 @@ namespace UnityEngine
     {
     }
 
-    public class Font : Object
-    {
-    }
-
     /// <summary>
     /// Loads from Assets/Resources.
     /// </summary>
@@ -100,11 +87,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return (T)Load(path, typeof(T));
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
         }
 
         /// <summary>
@@ -169,16 +151,6 @@ namespace UnityEngine
             return Find(name) != null;
         }
 
-        public string[] GetAllAssetNames()
-        {
-            return _paths.Select(p => p.ToLowerInvariant()).ToArray();
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return (T)LoadAsset(name, typeof(T));
-        }
-
         public Object LoadAsset(string name, Type type)
         {
             var path = Find(name);
@@ -226,8 +198,8 @@ namespace UnityEngine
         {
             var ext = Path.GetExtension(path).ToLowerInvariant();
             var full = FullPath(path);
-            bool text = _textExtensions.Contains(ext), view = ext == ".prefab" || ext == ".asset" || ext == ".playable" || ext == ".unity";
-            if ((text || view) && !File.Exists(full) && !(ext == ".asset" && IsPlaceholder(type)))
+            bool text = _textExtensions.Contains(ext), view = ext == ".prefab" || ext == ".asset" || ext == ".playable";
+            if (ext == ".unity" || (text || view) && !File.Exists(full))
             {
                 return null;
             }
@@ -240,7 +212,7 @@ namespace UnityEngine
                 var root = (GameObject)Cached(path, () => ViewLoader.LoadPrefab(path), typeof(GameObject));
                 return root == null || type.IsInstanceOfType(root) ? root : typeof(Component).IsAssignableFrom(type) ? root.GetComponent(type) : null;
             }
-            if ((ext == ".asset" || ext == ".playable") && !IsPlaceholder(type))
+            if (ext == ".asset" || ext == ".playable")
             {
                 return Cached(path, () => ViewLoader.LoadScriptable(path), type);
             }
@@ -250,7 +222,7 @@ namespace UnityEngine
             }
             if (type == typeof(Object))
             {
-                type = ext == ".mp3" || ext == ".wav" || ext == ".ogg" ? typeof(AudioClip) : ext == ".controller" ? typeof(RuntimeAnimatorController) : ext == ".mat" ? typeof(Material) : ext == ".ttf" || ext == ".otf" ? typeof(Font) : typeof(Texture2D);
+                type = ext == ".mp3" || ext == ".wav" || ext == ".ogg" ? typeof(AudioClip) : ext == ".controller" ? typeof(RuntimeAnimatorController) : ext == ".mat" ? typeof(Material) : typeof(Texture2D);
             }
             if (!IsPlaceholder(type))
             {
@@ -270,7 +242,7 @@ namespace UnityEngine
 
         static bool IsPlaceholder(Type type)
         {
-            return type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(AudioClip) || type == typeof(RuntimeAnimatorController) || type == typeof(Material) || type == typeof(Font);
+            return type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(AudioClip) || type == typeof(RuntimeAnimatorController) || type == typeof(Material);
         }
 
         static Object Cached(string key, Func<Object> make, Type type)

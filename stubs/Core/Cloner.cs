@@ -74,7 +74,6 @@ namespace UnityEngine
             var copy = new GameObject(go._name, true, go.transform is RectTransform);
             copy._activeSelf = go._activeSelf;
             copy.tag = go.tag;
-            copy.layer = go.layer;
             map[go] = copy;
             map[go.transform] = copy.transform;
             foreach (var c in go._components)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Component, Behaviour, MonoBehaviour, ScriptableObject and coroutines (headless; see README).
+// Stand-in for Unity's UnityEngine.Component, Behaviour, MonoBehaviour, ScriptableObject and yield instructions (headless; see README).
 using System;
 using System.Collections;
 
@@ -21,12 +21,6 @@ namespace UnityEngine
             get { return _gameObject.transform; }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
         internal override string GetName()
         {
             return _gameObject._name;
@@ -42,19 +36,9 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return _gameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return _gameObject.GetComponentInChildren<T>(includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -65,11 +49,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return _gameObject.GetComponentInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return _gameObject.GetComponentsInParent<T>(includeInactive);
         }
 
         internal override void DestroyNow()
@@ -100,11 +79,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return _enabled && _gameObject.activeInHierarchy; }
-        }
     }
 
     /// <summary>
@@ -128,41 +102,6 @@ namespace UnityEngine
             co.Resume();
             return co;
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in Engine._coroutines)
-            {
-                if (co.owner == this && co.Holds(routine))
-                {
-                    co.done = true;
-                }
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var co in Engine._coroutines)
-            {
-                if (co.owner == this)
-                {
-                    co.done = true;
-                }
-            }
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     /// <summary>
@@ -170,18 +109,6 @@ namespace UnityEngine
     /// </summary>
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.Loaded();
-            return so;
-        }
-
         internal void Loaded()
         {
             Life.Send(this, "Awake");
@@ -210,13 +137,6 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Resumes the coroutine at the end of the frame.
-    /// </summary>
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    /// <summary>
     /// An operation finished on a later frame; coroutines may wait for it.
     /// </summary>
     public class AsyncOperation : YieldInstruction
@@ -227,11 +147,6 @@ namespace UnityEngine
         public bool isDone
         {
             get { return _isDone; }
-        }
-
-        public float progress
-        {
-            get { return _isDone ? 1 : 0; }
         }
 
         public event Action<AsyncOperation> completed

@@ -15,7 +15,6 @@ namespace UnityEngine
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         double _resumeTime;
         int _resumeFrame;
-        bool _endOfFrame;
         object _waitFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -24,17 +23,12 @@ namespace UnityEngine
             _stack.Push(routine);
         }
 
-        internal bool Holds(IEnumerator routine)
-        {
-            return _stack.Contains(routine);
-        }
-
         /// <summary>
-        /// Whether the coroutine may go on now (endOfFrame: at the frame's end).
+        /// Whether the coroutine may go on now.
         /// </summary>
-        internal bool Ready(bool endOfFrame)
+        internal bool Ready()
         {
-            if (done || endOfFrame != _endOfFrame || Time.frameCount < _resumeFrame || Time._time + 1e-6 < _resumeTime)
+            if (done || Time._frameCount < _resumeFrame || Time._time + 1e-6 < _resumeTime)
             {
                 return false;
             }
@@ -51,7 +45,6 @@ namespace UnityEngine
 
         internal void Resume()
         {
-            _endOfFrame = false;
             _waitFor = null;
             _resumeTime = 0;
             while (!done)
@@ -80,15 +73,10 @@ namespace UnityEngine
                     _stack.Push(nested);
                     continue;
                 }
-                _resumeFrame = Time.frameCount + 1;
+                _resumeFrame = Time._frameCount + 1;
                 if (y is WaitForSeconds w)
                 {
                     _resumeTime = Time._time + w._seconds;
-                }
-                else if (y is WaitForEndOfFrame)
-                {
-                    _endOfFrame = true;
-                    _resumeFrame = Time.frameCount;
                 }
                 else
                 {

@@ -62,7 +62,7 @@ namespace UnityEngine
         public static event Action frameEnded;
 
         /// <summary>
-        /// One frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines, frameEnded, destroys.
+        /// One frame: async operations done, Start, Update, coroutines, LateUpdate, frameEnded, destroys.
         /// </summary>
         public static void Step()
         {
@@ -92,7 +92,7 @@ namespace UnityEngine
                     Life.Send(b, "Update");
                 }
             }
-            ResumeCoroutines(false);
+            ResumeCoroutines();
             foreach (var b in LiveBehaviours())
             {
                 if (b._live && b._started)
@@ -100,7 +100,6 @@ namespace UnityEngine
                     Life.Send(b, "LateUpdate");
                 }
             }
-            ResumeCoroutines(true);
             foreach (var handler in frameEnded?.GetInvocationList() ?? new Delegate[0])
             {
                 Guard((Action)handler);
@@ -132,7 +131,7 @@ namespace UnityEngine
             }
         }
 
-        static void ResumeCoroutines(bool endOfFrame)
+        static void ResumeCoroutines()
         {
             foreach (var co in _coroutines.ToArray())
             {
@@ -140,7 +139,7 @@ namespace UnityEngine
                 {
                     co.done = true;
                 }
-                if (co.Ready(endOfFrame))
+                if (co.Ready())
                 {
                     co.Resume();
                 }
@@ -279,7 +278,6 @@ namespace UnityEngine
             Time._frameCount = 0;
             quitRequested = false;
             Assets.Clear();
-            SceneManagement.SceneManager.Reset();
             Application.Reset();
             PlayerPrefs.Reload();
         }

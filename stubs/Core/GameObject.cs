@@ -15,10 +15,6 @@ namespace UnityEngine
         internal bool _dontDestroy;
         Transform _transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false, false)
         {
         }
@@ -59,14 +55,7 @@ namespace UnityEngine
             get { return _transform; }
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public string tag { get; set; } = "Untagged";
-
-        public int layer { get; set; }
 
         public bool CompareTag(string tag)
         {
@@ -122,13 +111,6 @@ namespace UnityEngine
                 }
                 return _transform;
             }
-            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                if (GetComponent(r.m_Type0) == null)
-                {
-                    AddComponent(r.m_Type0);
-                }
-            }
             var c = (Component)Activator.CreateInstance(componentType, true);
             c._gameObject = this;
             _components.Add(c);
@@ -153,12 +135,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -166,23 +142,11 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            CollectComponents(type, list, false, false);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            CollectComponents(type, list, true, includeInactive);
-            return list.Count > 0 ? list[0] : null;
+            var list = new List<T>();
+            CollectComponents(typeof(T), list, true, includeInactive);
+            return list.Count > 0 ? list[0] : default;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -213,19 +177,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = _transform; t != null; t = t._parent)
-            {
-                if (includeInactive || t._gameObject.activeInHierarchy || t._gameObject._isAsset)
-                {
-                    t._gameObject.CollectComponents(typeof(T), list, false, false);
-                }
-            }
-            return list.ToArray();
-        }
-
         internal void CollectComponents<T>(Type type, List<T> list, bool children, bool includeInactive)
         {
             if (children && !includeInactive && !(_isAsset ? _activeSelf : activeInHierarchy))
@@ -248,21 +199,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// The active scene object with that name, or at that path ("A/B").
-        /// </summary>
-        public static GameObject Find(string name)
-        {
-            foreach (var go in Engine.AllObjects())
-            {
-                if (go.activeInHierarchy && (name.Contains("/") ? ("/" + Engine.PathOf(go)).EndsWith("/" + name.TrimStart('/')) : go._name == name))
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
         public static GameObject FindWithTag(string tag)
         {
             foreach (var go in Engine.AllObjects())
@@ -273,24 +209,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in Engine.AllObjects())
-            {
-                if (go.activeInHierarchy && go.tag == tag)
-                {
-                    list.Add(go);
-                }
-            }
-            return list.ToArray();
         }
 
         internal override void DestroyNow()

@@ -11,14 +11,7 @@ namespace UnityEngine
     public enum HideFlags
     {
         None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
         DontSave = 52,
-        HideAndDontSave = 61,
     }
 
     /// <summary>
@@ -45,11 +38,6 @@ namespace UnityEngine
         internal virtual void SetName(string value)
         {
             _name = value;
-        }
-
-        public int GetInstanceID()
-        {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
 
         public override string ToString()
@@ -102,21 +90,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, parent, worldPositionStays);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original, null, false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Clone(original, parent, false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
-        {
-            return Cloner.Clone(original, parent, worldPositionStays);
-        }
-
         /// <summary>
         /// Destroys the object at the end of the current frame.
         /// </summary>
@@ -151,40 +124,6 @@ namespace UnityEngine
             {
                 go.transform.root.gameObject._dontDestroy = true;
             }
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (var go in Engine.AllObjects())
-            {
-                if (go.activeInHierarchy)
-                {
-                    var c = go.GetComponent(type);
-                    if (c)
-                    {
-                        return c;
-                    }
-                }
-            }
-            return null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var go in Engine.AllObjects())
-            {
-                if (go.activeInHierarchy)
-                {
-                    list.AddRange(go.GetComponents<T>());
-                }
-            }
-            return list.ToArray();
         }
     }
 }

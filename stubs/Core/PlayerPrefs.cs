@@ -137,11 +137,6 @@ namespace UnityEngine
             return obj == null ? "" : JsonConvert.SerializeObject(obj, _settings);
         }
 
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, _settings);
-        }
-
         public static object FromJson(string json, Type type)
         {
             return JsonConvert.DeserializeObject(json, type, _settings);

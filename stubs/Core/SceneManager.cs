@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.SceneManagement (headless; see README).
-using System.Collections.Generic;
-
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
@@ -10,25 +8,10 @@ namespace UnityEngine.SceneManagement
     }
 
     /// <summary>
-    /// A loaded scene, known by its name.
-    /// </summary>
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
-    /// <summary>
     /// Loads the scene view Assets/Game/Scenes/&lt;name&gt;.unity.
     /// </summary>
     public static class SceneManager
     {
-        static Scene _active;
-
-        public static Scene GetActiveScene()
-        {
-            return _active;
-        }
-
         public static void LoadScene(string sceneName)
         {
             LoadScene(sceneName, LoadSceneMode.Single);
@@ -54,7 +37,6 @@ namespace UnityEngine.SceneManagement
                         Object.DestroyImmediate(t._gameObject);
                     }
                 }
-                _active = new Scene { name = sceneName };
             }
             var roots = ViewLoader.LoadScene(path);
             foreach (var go in roots)
@@ -66,11 +48,6 @@ namespace UnityEngine.SceneManagement
             {
                 Life.Refresh(go);
             }
-        }
-
-        internal static void Reset()
-        {
-            _active = default;
         }
     }
 }

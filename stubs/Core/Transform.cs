@@ -63,12 +63,6 @@ namespace UnityEngine
             set { _localRotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return _parent == null ? _localPosition : _parent.localToWorldMatrix.MultiplyPoint3x4(_localPosition); }
@@ -110,11 +104,6 @@ namespace UnityEngine
             return localToWorldMatrix.MultiplyPoint3x4(position);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 position)
-        {
-            return worldToLocalMatrix.MultiplyPoint3x4(position);
-        }
-
         public Transform parent
         {
             get { return _parent; }
@@ -139,18 +128,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator()
         {
             return new List<Transform>(_children).GetEnumerator();
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t._parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         /// <summary>
@@ -231,11 +208,6 @@ namespace UnityEngine
             s.Insert(Mathf.Clamp(index, 0, s.Count), this);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
@@ -288,16 +260,6 @@ namespace UnityEngine
                 s.y = size;
             }
             sizeDelta = s;
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            var r = rect;
-            var m = localToWorldMatrix;
-            fourCornersArray[0] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMin, 0));
-            fourCornersArray[1] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMax, 0));
-            fourCornersArray[2] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax, 0));
-            fourCornersArray[3] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMin, 0));
         }
     }
 }

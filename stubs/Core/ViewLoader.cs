@@ -15,9 +15,10 @@ namespace UnityEngine
     internal static class ViewLoader
     {
         static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+        static List<Type> _all;
 
         /// <summary>
-        /// The type with that simple or full name in the loaded assemblies (UnityEngine, Assembly-CSharp).
+        /// The type with that full or simple name in UnityEngine or Assembly-CSharp.
         /// </summary>
         internal static Type FindType(string name)
         {
@@ -25,27 +26,8 @@ namespace UnityEngine
             {
                 return type;
             }
-            try
-            {
-                Assembly.Load("Assembly-CSharp");
-            }
-            catch (Exception)
-            {
-            }
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                try
-                {
-                    type = a.GetTypes().FirstOrDefault(t => t.FullName == name || t.FullName.Replace('+', '.') == name || t.Name == name);
-                }
-                catch (ReflectionTypeLoadException)
-                {
-                }
-                if (type != null && (a == typeof(Object).Assembly || a.GetName().Name == "Assembly-CSharp"))
-                {
-                    break;
-                }
-            }
+            _all = _all ?? typeof(Object).Assembly.GetTypes().Concat(Assembly.Load("Assembly-CSharp").GetTypes()).ToList();
+            type = _all.Find(t => t.FullName.Replace('+', '.') == name) ?? _all.Find(t => t.Name == name);
             if (type == null)
             {
                 Debug.LogError("View: no type named " + name);
@@ -269,7 +251,7 @@ namespace UnityEngine
             }
             if (v is JObject json && !t.IsPrimitive && t != typeof(string))
             {
-                var target = Activator.CreateInstance(t, true);
+                var target = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 SetFields(target, json, ctx);
                 (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
                 return target;

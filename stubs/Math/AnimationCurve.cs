@@ -50,8 +50,6 @@ namespace UnityEngine
             this.keys = keys;
         }
 
-        public int length { get { return keys.Length; } }
-
         public float Evaluate(float time)
         {
             if (keys.Length == 0)

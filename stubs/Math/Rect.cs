@@ -27,8 +27,6 @@ namespace UnityEngine
         {
         }
 
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
         {
             return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);

@@ -117,7 +117,7 @@ namespace UnityEngine.Playables
         {
             public PlayableNode node;
             public double start;
-            public double end;
+            public double duration;
             public Object binding;
         }
 
@@ -127,7 +127,7 @@ namespace UnityEngine.Playables
 
         public void Add(Playable playable, double start, double duration, Object binding)
         {
-            clips.Add(new Clip { node = playable._node, start = start, end = start + duration, binding = binding });
+            clips.Add(new Clip { node = playable._node, start = start, duration = duration, binding = binding });
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace UnityEngine.Playables
             {
                 var p = new Playable(c.node);
                 var b = c.node.behaviour;
-                if (time >= c.start && time < c.end)
+                if (time >= c.start && time < c.start + c.duration)
                 {
                     if (!c.node.playing)
                     {
@@ -161,9 +161,9 @@ namespace UnityEngine.Playables
                 }
                 else if (c.node.playing)
                 {
-                    if (time >= c.end)
+                    if (time >= c.start + c.duration)
                     {
-                        Process(c, c.end - c.start, info);
+                        Process(c, c.duration, info);
                     }
                     c.node.playing = false;
                     b.OnBehaviourPause(p, info);
