@@ -120,12 +120,14 @@ public class ChapterEntry : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Shows the unlocked look with 0.5s scale tweens: text from 0 and star from 3. _unlock is left
-	/// unchanged until Set or Refresh runs.
+	/// Shows the unlocked look with 0.5s scale tweens: text from 0 and star from 3, and unlocks the
+	/// entry (a chapter unlocked by passing the one before is not refreshed, being not dirty).
 	/// </summary>
 	public void PlayUnlockAnimation() {
 
 		GetComponent<Image>().sprite = spriteBlue;
+		_unlock = true;
+		_text.text = "C" + (chapterIndex + 1);
 		
 		_text.gameObject.SetActive(true);
 		

@@ -105,6 +105,7 @@ public class ChapterProgressBar : MonoBehaviour
                 chest = InstantiateChest(i);
             }
 
+            chest.gameObject.SetActive(true);
             chest.rectTransform.anchoredPosition = new Vector2(gapWidth * (i + 1), 0);
 
             // 箱子需要耗费的星星数量
@@ -137,6 +138,7 @@ public class ChapterProgressBar : MonoBehaviour
             }
         }
 
+        for (var i = chestCount; i < _chests.Count; i++) _chests[i].gameObject.SetActive(false);
         _front.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, _starInfo.star * width / _starInfo.totalStar);
 
         Tween.RemoveAllAnimations(gameObject);
