@@ -325,6 +325,7 @@ namespace XUI.Components
         /// </summary>
         protected override Vector2 CalculateContentSize()
         {
+            RecalculateLineHeightIfDirty();
             var currentOverrideLines = _overrideLineHeight.Keys;
             var layoutParams = this._layoutParams;
             var itemSize = layoutParams.itemSize;
