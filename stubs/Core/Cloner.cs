@@ -31,7 +31,7 @@ namespace UnityEngine
                 bool own = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (own ? !typeof(Delegate).IsAssignableFrom(f.FieldType) : (f.IsPublic && !f.IsInitOnly && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), false))
+                    if (own ? !typeof(Delegate).IsAssignableFrom(f.FieldType) : (f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(System.NonSerializedAttribute), false)) || f.IsDefined(typeof(SerializeField), false))
                     {
                         list.Add(f);
                     }
