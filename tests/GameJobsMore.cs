@@ -1,4 +1,3 @@
-using System;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -50,9 +49,7 @@ public class GameJobsMore
         Assert.Contains("\"Equip\"", ActionOf(o[9], "Man"));
         Assert.Contains("icon Characters/Pimento/down/down1.png @(980,140)", o[9]);
         Assert.Contains("Characters/Pimento/AnimationController", Jobs.Line(o[13], "Man(Clone)"));
-        var prefs = Play.Prefs(folder);
-        Assert.Contains("\"current_character\": \"Pimento\"", prefs);
-        Assert.Contains("\"chara_store_Pimento\": \"{\\\"owned\\\":true,\\\"puzzleCount\\\":2}\"", prefs);
+        Jobs.Has(Play.Prefs(folder), "\"current_character\": \"Pimento\"", "\"chara_store_Pimento\": \"{\\\"owned\\\":true,\\\"puzzleCount\\\":2}\"");
     }
 
     [Fact]
@@ -60,15 +57,10 @@ public class GameJobsMore
     {
         var folder = Jobs.Seed("\"chara_store_Pimento\":\"{\\\"owned\\\":false,\\\"puzzleCount\\\":10}\",\"chara_store_Rice\":\"" + Owned + "\",\"chara_store_Doobu\":\"" + Owned + "\",\"chara_store_Salary\":\"" + Owned + "\"");
         var o = Jobs.Run("click buttonStart;click charactersShopButton;tap 780 1280;screen;click mask;click closeButton;click dailySpinButton;click buttonSpin;wait 5;screen", folder);
-        var character = o[4].Split("PageRewardGet")[1];
-        Assert.Contains("title \"New character!\"", character);
-        Assert.Contains("name \"Pimento\" #CCEE8DFF", character);
-        Assert.Contains("radial UI/Common/radial.png #CCEE8DFF", character);
-        Assert.Contains("Man(Clone)", character);
+        Jobs.Has(o[4].Split("PageRewardGet")[1], "title \"New character!\"", "name \"Pimento\" #CCEE8DFF", "radial UI/Common/radial.png #CCEE8DFF", "Man(Clone)");
         var tool = Regex.Match(o[9], @"\d:Tool:(\w+)").Groups[1].Value;
         var shown = o[10].Split("PageRewardGet")[1];
-        Assert.Contains("title \"You got a tool!\"", shown);
-        Assert.Contains("icon UI/Items/" + tool + ".png", shown);
+        Jobs.Has(shown, "title \"You got a tool!\"", "icon UI/Items/" + tool + ".png");
         Assert.Matches("name \".+\" " + ToolConfigs.FindToolConfig(tool).hexColor + "FF", shown);
     }
 
@@ -132,8 +124,7 @@ public class GameJobsMore
     public void Job19_ErrorsAndLifeCycleReachAnalytics()
     {
         var o = Jobs.Run("pause;resume;quit", Jobs.Seed("\"tu_completed\":\"x\"", null, false));
-        Assert.Contains("[Unity Analytics] event Error {condition: JsonException", o[0]);
-        Assert.Contains("[Umeng] event Error {condition: JsonException", o[0]);
+        Jobs.Has(o[0], "[Unity Analytics] event Error {condition: JsonException", "[Umeng] event Error {condition: JsonException");
         Assert.Contains("[Umeng] onPause", o[1]);
         Assert.Contains("[Umeng] onResume", o[2]);
         Assert.Contains("[Umeng] onKillProcess", o[3]);
@@ -142,27 +133,16 @@ public class GameJobsMore
     [Fact]
     public void Job20_DialogMessageOpensByNameAndClosesOnItsButton()
     {
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Play.NewSaveFolder());
-        Environment.SetEnvironmentVariable("XASSETS_MODE", "Editor");
-        try
-        {
-            Engine.Reset();
-            LevelOrders.Load();
-            LevelAnswers.Load();
-            SceneManager.LoadScene("MainScene", LoadSceneMode.Single);
-            Engine.RunSeconds(1);
-            UISceneManager.top.ToPageAsync(new PageTransactionOptions { toPageName = "DialogMessage", userData = new DialogMessage.EnterData { text = "Saved!" } });
-            Engine.RunSeconds(1);
-            Assert.Contains("text \"Saved!\"", Engine.DescribeScreen().Split("DialogMessage")[1]);
-            Engine.Tap(Engine.ScreenCenterOf(Engine.FindActive("DialogMessage/dialogNode/closeBtn")).Value);
-            Engine.RunSeconds(1);
-            Assert.DoesNotContain("DialogMessage", Engine.DescribeScreen());
-        }
-        finally
-        {
-            Engine.Reset();
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
-            Environment.SetEnvironmentVariable("XASSETS_MODE", null);
-        }
+        InProcess.Fresh();
+        InProcess.LoadGameData();
+        SceneManager.LoadScene("MainScene", LoadSceneMode.Single);
+        Engine.RunSeconds(1);
+        UISceneManager.top.ToPageAsync(new PageTransactionOptions { toPageName = "DialogMessage", userData = new DialogMessage.EnterData { text = "Saved!" } });
+        Engine.RunSeconds(1);
+        Assert.Contains("text \"Saved!\"", Engine.DescribeScreen().Split("DialogMessage")[1]);
+        Engine.Tap(Engine.ScreenCenterOf(Engine.FindActive("DialogMessage/dialogNode/closeBtn")).Value);
+        Engine.RunSeconds(1);
+        Assert.DoesNotContain("DialogMessage", Engine.DescribeScreen());
+        Engine.Reset();
     }
 }

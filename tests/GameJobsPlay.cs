@@ -11,20 +11,16 @@ public class GameJobsPlay
     {
         var folder = Jobs.Seed();
         var o = Jobs.Run(Level1 + "tap 640 1110;screen;wait 1;screen;click buttonRevert;screen;tap 440 1210;tap 540 1110;tap 540 1210;tap 240 1210;tap 540 600;screen;click buttonReset;screen;" + Pass1 + "screen", folder);
-        Assert.Contains("FootMark(Clone)", o[5]);
-        Assert.Contains("stepText \"3 steps\"", o[5]);
+        Jobs.Has(o[5], "FootMark(Clone)", "stepText \"3 steps\"");
         Assert.EndsWith("@(640,1110)", Jobs.Line(o[7], "Man(Clone)"));
         Assert.Contains("stepText \"4 steps\"", o[7]);
         Assert.EndsWith("@(340,1210)", Jobs.Line(o[9], "Man(Clone)"));
         Assert.Contains("stepText \"0 steps\"", o[9]);
         Assert.EndsWith("@(540,1110)", Jobs.Line(o[15], "Man(Clone)"));
-        Assert.Contains("Box(Clone) Stage/box.png @(540,1210)", o[15]);
-        Assert.Contains("stepText \"3 steps\"", o[15]);
+        Jobs.Has(o[15], "Box(Clone) Stage/box.png @(540,1210)", "stepText \"3 steps\"");
         Assert.EndsWith("@(340,1210)", Jobs.Line(o[17], "Man(Clone)"));
-        Assert.Contains("Box(Clone) Stage/box.png @(440,1210)", o[17]);
-        Assert.Contains("stepText \"0 steps\"", o[17]);
-        Assert.Contains("Box(Clone) Stage/box.png #FFB800E6 @(740,1210)", o[21]);
-        Assert.Contains("PageEnd", o[21]);
+        Jobs.Has(o[17], "Box(Clone) Stage/box.png @(440,1210)", "stepText \"0 steps\"");
+        Jobs.Has(o[21], "Box(Clone) Stage/box.png #FFB800E6 @(740,1210)", "PageEnd");
         Assert.Contains("\"LevelProgressInChapter_0\": 1", Play.Prefs(folder));
         Assert.Contains("\"0\":3", File.ReadAllText(Path.Combine(folder, "SetStore_A")));
         Assert.Contains("\"score\":3", File.ReadAllText(Path.Combine(folder, "A-0")));
@@ -38,9 +34,8 @@ public class GameJobsPlay
         var n = solve.Split(';').Length;
         var o = Jobs.Run("click buttonStart;tap 290 150;tap 900 920;" + solve + ";wait 3;screen;click mask;screen;click buttonReset;screen;" + solve + ";screen;click buttonNext;screen;tap 590 340;screen", folder);
         var end = o[n + 5];
-        Assert.Contains("title \"Level Complete\"", end);
+        Jobs.Has(end, "title \"Level Complete\"", "MilestoneChest(Clone) UI/Chest/chest_open.png @(940,1060)");
         Assert.Equal(3, end.Split("PageEnd")[1].Split("starProgress")[0].Split("star_on").Length - 1);
-        Assert.Contains("MilestoneChest(Clone) UI/Chest/chest_open.png @(940,1060)", end);
         Assert.Equal(4, end.Split("PageChest")[1].Split("touchToContinue")[0].Split("(Clone)").Length - 1);
         Assert.DoesNotContain("PageChest", o[n + 7]);
         Assert.Contains("buttonNext UI/Common/btn_next.png", o[n + 7]);
@@ -48,14 +43,11 @@ public class GameJobsPlay
         Assert.Contains("stepText \"0 steps\"", o[n + 9]);
         Assert.Contains("buttonNext UI/Common/btn_next.png", o[2 * n + 10]);
         Assert.DoesNotContain("PageChest", o[2 * n + 10]);
-        Assert.DoesNotContain("PageGame", o[2 * n + 12]);
-        Assert.Contains("text \"C2\"", o[2 * n + 12]);
-        Assert.Contains("StickerNew(Clone)", o[2 * n + 12]);
         Assert.Contains("PlayUnlockAnimation", o[2 * n + 11]);
+        Assert.DoesNotContain("PageGame", o[2 * n + 12]);
+        Jobs.Has(o[2 * n + 12], "text \"C2\"", "StickerNew(Clone)");
         Assert.Contains("title \"Chapter 2\"", o[2 * n + 14]);
-        var prefs = Play.Prefs(folder);
-        Assert.Contains("\"reward_0_2\": 1", prefs);
-        Assert.Contains("\"ChapterProgress\": 1", prefs);
+        Jobs.Has(Play.Prefs(folder), "\"reward_0_2\": 1", "\"ChapterProgress\": 1");
     }
 
     [Fact]
@@ -72,7 +64,7 @@ public class GameJobsPlay
         var prefs = Play.Prefs(folder);
         Assert.Contains("\"reward_0_1\": 1", prefs);
         Assert.DoesNotContain("reward_0_2", prefs);
-        Assert.True(prefs.Contains("ToolCount_") || prefs.Contains("chara_store_Rice") || prefs.Contains("chara_store_Doobu") || prefs.Contains("chara_store_Salary"));
+        Assert.Matches("ToolCount_|chara_store_(Rice|Doobu|Salary)", prefs);
     }
 
     [Fact]
@@ -80,14 +72,11 @@ public class GameJobsPlay
     {
         var folder = Jobs.Seed("\"LevelProgressInChapter_0\":11");
         var o = Jobs.Run("click buttonStart;tap 290 150;tap 900 920;click buttonAnswer;screen;click watchAnswerButton;click playButton;click playButton;screen;wait 2;screen;click playButton;wait 20;screen;click playButton;screen;click endButton;screen;click buttonAnswer;screen", folder);
-        Assert.Contains("title \"Solution\"", o[5]);
-        Assert.Contains("numberText \"3\"", o[5]);
+        Jobs.Has(o[5], "title \"Solution\"", "numberText \"3\"");
         var paused = o[9].Split("PageGame")[1];
         Assert.Contains("icon_play.png", paused);
         Assert.Equal(paused, o[11].Split("PageGame")[1]);
-        Assert.Contains("stepText \"36 steps\"", o[14]);
-        Assert.Contains("icon_replay.png", o[14]);
-        Assert.Contains("endButton", o[14]);
+        Jobs.Has(o[14], "stepText \"36 steps\"", "icon_replay.png", "endButton");
         Assert.Contains("icon_pause.png", o[16]);
         Assert.DoesNotContain("36 steps", o[16]);
         Assert.Contains("icon UI/Game/icon_answer.png #FFB800FF", o[18]);
@@ -100,17 +89,12 @@ public class GameJobsPlay
     public void Job11_PassedLevelShowsEndStateAndMyReplay()
     {
         var o = Jobs.Run(Level1 + Pass1 + "wait 2;click buttonMenu;screen;tap 180 1400;screen;click buttonMyReplay;click playButton;wait 2;screen", Jobs.Seed());
-        Assert.Contains("LevelEntry(Clone) UI/Level/level_normal.png @(180,1400)", o[9]);
-        Assert.Contains("starCount \"3/36\"", o[9]);
-        Assert.Contains("level_current.png @(420,1400)", o[9]);
+        Jobs.Has(o[9], "LevelEntry(Clone) UI/Level/level_normal.png @(180,1400)", "starCount \"3/36\"", "level_current.png @(420,1400)");
         var game = o[11].Split("PageGame")[1];
         Assert.EndsWith("@(340,1210)", Jobs.Line(game, "Man(Clone)"));
-        Assert.Contains("stepText \"3 steps\"", game);
+        Jobs.Has(game, "stepText \"3 steps\"", "buttonNext", "buttonMyReplay");
         Assert.Equal(3, game.Split("endUI")[1].Split("star_on").Length - 1);
-        Assert.Contains("buttonNext", game);
-        Assert.Contains("buttonMyReplay", game);
         Assert.EndsWith("@(640,1210)", Jobs.Line(o[15], "Man(Clone)"));
-        Assert.Contains("Box(Clone) Stage/box.png #FFB800E6 @(740,1210)", o[15]);
-        Assert.Contains("icon_replay.png", o[15]);
+        Jobs.Has(o[15], "Box(Clone) Stage/box.png #FFB800E6 @(740,1210)", "icon_replay.png");
     }
 }

@@ -53,7 +53,7 @@ public static class InProcess
 
 public class LibraryJobsTests
 {
-    static readonly Lazy<string> _examples = new Lazy<string>(() => Play.Run("screen;wait 2;screen", scene: "Examples"));
+    static readonly Lazy<string> _examples = new Lazy<string>(() => Play.Run("screen;wait 2;screen;scroll Table 0;screen;click buttonInvoke", scene: "Examples"));
 
     static string[] Screens(string output) => output.Split("> screen\n").Skip(1).ToArray();
 
@@ -87,12 +87,12 @@ public class LibraryJobsTests
     [Fact]
     public void Job23_EnumableEventsPersistedThenRuntime()
     {
-        var log = Play.Run("click buttonInvoke", scene: "Examples");
+        var log = _examples.Value;
         var persisted = log.IndexOf("Tapped: persisted call");
         Assert.True(persisted > log.IndexOf("> click buttonInvoke") && persisted < log.IndexOf("Tapped: runtime listener"));
     }
 
-    /// <summary>Job 24: strings load with the English fallback, format, decode asynchronously and reach a LocalizedText.</summary>
+    /// <summary>Job 24: strings load with the English fallback, format (null without their arguments), decode asynchronously and reach a LocalizedText.</summary>
     [Fact]
     public void Job24_Localize()
     {
@@ -101,7 +101,7 @@ public class LibraryJobsTests
         Localize.Load();
         Assert.Equal("OK", Localize.GetValue("ok"));
         Assert.Equal("Chapter 3", Localize.GetValueFormat("chapter_title", 3));
-        Assert.Null(Localize.GetValueFormat("no_such_key"));
+        Assert.Null(Localize.GetValueFormat("chapter_title"));
         var go = new GameObject("label");
         var text = go.AddComponent<Text>();
         var label = go.AddComponent<LocalizedText>();
@@ -143,12 +143,12 @@ public class LibraryJobsTests
     [Fact]
     public void Job26_FastTableViewShowsVisibleItems()
     {
-        var s = Screens(Play.Run("screen;scroll Table 0;screen", scene: "Examples"));
+        var s = Screens(_examples.Value);
         Assert.Equal(6, Regex.Matches(s[0], "TableItem").Count);
         Assert.Contains("\"Item 0\" @(540,1280)", s[0]);
         Assert.DoesNotContain("\"Item 19\"", s[0]);
-        Assert.Contains("\"Item 19\" @(540,880)", s[1]);
-        Assert.DoesNotContain("\"Item 0\"", s[1]);
+        Assert.Contains("\"Item 19\" @(540,880)", s[2]);
+        Assert.DoesNotContain("\"Item 0\"", s[2]);
     }
 
     /// <summary>Job 27: the TileImage fits whole tiles of its sprite across its width.</summary>

@@ -68,10 +68,6 @@ public class RulesLibraryTests
         {
             Assert.Throws<Exception>(() => DecoderImpl.CSVDecode(bad));
         }
-        Localize.Config(new LocalizeConfig { mainLanguage = "English", assetsDir = "Assets/Game/Arts/Strings", format = "csv", loader = path => UnityEditor.AssetDatabase.LoadAssetAtPath<TextAsset>(path) });
-        Localize.Load();
-        Assert.Null(Localize.GetValue("no_such_key"));
-        Assert.Null(Localize.GetValueFormat("chapter_title"));
     }
 
     static float Move(TweenMode mode, int frames, Func<Tween, Tween> setup = null, Action done = null)

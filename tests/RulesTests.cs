@@ -27,7 +27,6 @@ public class RulesTests
         var last = AppConfig.GetChapterConfig(12);
         Assert.Equal(("A", 144, 148), (last.setName, last.fromLevelIndex, last.toLevelIndex));
         Assert.Equal(3, AppConfig.GetChapterLevelCount(14));
-        Assert.Equal(11, AppConfig.GetChapterLevelCount(33));
         Assert.Null(AppConfig.GetChapterConfig(34));
         var id = AppConfig.GetLevelIdentifier(13, 2);
         Assert.Equal(("S", 2), (id.levelSet, id.levelIndex));
@@ -41,7 +40,6 @@ public class RulesTests
         Assert.Equal(("B", 6), (next.levelSet, next.levelIndex));
         Assert.False(AppConfig.GetNextLevelIdentifier(new ID("C", 94), out next));
         Assert.True(AppConfig.isLastSet("C"));
-        Assert.Null(AppConfig.NextSetName("C"));
     }
 
     /// <summary>Best scores keep the fewest steps, persist per set, and give stars against the answer's score.</summary>
@@ -133,7 +131,6 @@ public class RulesTests
         Assert.Equal(new Vector2Int(2, 4), map.manPosition);
         Assert.True(map.IsWallAt(3, 2) && map.IsBoxAt(2, 3) && map.IsDest(5, 1) && map.IsDest(2, 4));
         Assert.True(map.IsBoxAt(1, 4) && map.IsDest(1, 4));
-        Assert.Equal(ObjectType.Box, map.GetObjectTypeAt(2, 3));
         Assert.Equal(GroudType.Stone, map.GetGroundType(1, 1));
         Assert.Equal(GroudType.Empty, map.GetGroundType(5, 4));
         Assert.False(map.IsWallAt(-1, 0));

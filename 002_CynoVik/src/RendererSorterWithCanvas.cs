@@ -11,8 +11,6 @@ namespace CynoVik
         void LateUpdate()
         {
             var canvas = GetComponentInParent<Canvas>();
-            if (!canvas)
-                return;
             foreach (var r in GetComponentsInChildren<Renderer>())
             {
                 r.sortingOrder = canvas.sortingOrder + 1;

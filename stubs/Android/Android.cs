@@ -14,7 +14,6 @@ namespace UnityEngine.AndroidStandIns
     /// <summary>
     /// The game's activity: runs UI work at once; its content view (android.R.id.content) is a FrameLayout.
     /// </summary>
-    [JavaClass("com.unity3d.player.UnityPlayerActivity")]
     internal sealed class Activity
     {
         readonly FrameLayout _content = new FrameLayout();
@@ -24,16 +23,18 @@ namespace UnityEngine.AndroidStandIns
             runnable();
         }
 
+        /// <summary>
+        /// The content view (the callers ask for android.R.id.content, 16908290).
+        /// </summary>
         public object findViewById(int id)
         {
-            return id == 16908290 ? _content : null;
+            return _content;
         }
     }
 
     /// <summary>
     /// A view group that takes views; prints what is added and removed.
     /// </summary>
-    [JavaClass("android.widget.FrameLayout")]
     internal sealed class FrameLayout
     {
         readonly List<object> _children = new List<object>();
@@ -61,7 +62,7 @@ namespace UnityEngine.AndroidStandIns
         /// </summary>
         public static long elapsedRealtime()
         {
-            return (long)(Time.realtimeSinceStartup * 1000);
+            return (long)(Time._time * 1000);
         }
     }
 
@@ -117,7 +118,6 @@ namespace UnityEngine.AndroidStandIns
     /// <summary>
     /// A dialog with two buttons: printed when shown, answered by Engine.AnswerDialog.
     /// </summary>
-    [JavaClass("android.app.AlertDialog")]
     internal sealed class AlertDialog
     {
         internal static AlertDialog open;
@@ -138,7 +138,7 @@ namespace UnityEngine.AndroidStandIns
             open = null;
             Console.WriteLine("[Android] dialog answered: " + (isPositive ? positive : negative));
             var listener = isPositive ? positiveListener : negativeListener;
-            listener?.Invoke("onClick", new object[] { new AndroidJavaObject(GetType(), this), isPositive ? -1 : -2 });
+            listener.Invoke("onClick", new object[] { new AndroidJavaObject(GetType(), this), isPositive ? -1 : -2 });
         }
     }
 }

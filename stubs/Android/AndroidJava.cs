@@ -36,7 +36,7 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args)
         {
             _type = Find(className);
-            _target = Activator.CreateInstance(_type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Unwrap(args), null);
+            _target = Activator.CreateInstance(_type, Unwrap(args));
         }
 
         internal AndroidJavaObject(Type type, object target)
@@ -61,13 +61,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A static field (or property) of the class.
+        /// A static field of the class.
         /// </summary>
         public FieldType GetStatic<FieldType>(string fieldName)
         {
-            const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            var field = _type.GetField(fieldName, flags);
-            return Result<FieldType>(field != null ? field.GetValue(null) : _type.GetProperty(fieldName, flags).GetValue(null));
+            return Result<FieldType>(_type.GetField(fieldName).GetValue(null));
         }
 
         public void Dispose()
@@ -94,7 +92,7 @@ namespace UnityEngine
         /// </summary>
         internal static T Result<T>(object value)
         {
-            if (typeof(T) == typeof(AndroidJavaObject) && value != null && !(value is AndroidJavaObject))
+            if (typeof(T) == typeof(AndroidJavaObject) && value != null)
             {
                 value = new AndroidJavaObject(value.GetType(), value);
             }
@@ -112,14 +110,7 @@ namespace UnityEngine
             {
                 throw new Exception("java.lang.NoSuchMethodError: " + methodName + " on " + type.Name);
             }
-            try
-            {
-                return method.Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
+            return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
         }
     }
 
@@ -138,19 +129,18 @@ namespace UnityEngine
     /// </summary>
     public class AndroidJavaProxy
     {
-        internal readonly string _javaInterface;
-
         public AndroidJavaProxy(string javaInterface)
         {
-            _javaInterface = javaInterface;
         }
 
         /// <summary>
-        /// Calls this object's method named methodName with the arguments (Java objects as AndroidJavaObject).
+        /// Calls this object's method named methodName with the arguments (Java objects as AndroidJavaObject);
+        /// the callbacks return nothing.
         /// </summary>
         public virtual AndroidJavaObject Invoke(string methodName, object[] args)
         {
-            return AndroidJavaObject.Result<AndroidJavaObject>(AndroidJavaObject.Invoke(GetType(), this, methodName, args));
+            AndroidJavaObject.Invoke(GetType(), this, methodName, args);
+            return null;
         }
     }
 }

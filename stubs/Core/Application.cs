@@ -15,12 +15,8 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
-        Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
-        Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23,
-        Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30,
-        SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
-        Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18,
+        Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34,
+        ChineseSimplified = 40, ChineseTraditional = 41,
     }
 
     /// <summary>
@@ -61,13 +57,9 @@ namespace UnityEngine
             get { return Engine.assetsRoot; }
         }
 
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         /// <summary>
-        /// From LC_ALL, then LANG: "zh_CN" ChineseSimplified, "zh_TW"/"zh_HK" ChineseTraditional, "fr" French...
+        /// From LC_ALL, then LANG: "zh_CN" ChineseSimplified, "zh_TW"/"zh_HK" ChineseTraditional, "fr" French,
+        /// "de" German, "ja" Japanese, "ko" Korean, "es" Spanish; anything else English.
         /// </summary>
         public static SystemLanguage systemLanguage
         {
@@ -79,20 +71,16 @@ namespace UnityEngine
                     lang = Environment.GetEnvironmentVariable("LANG") ?? "";
                 }
                 lang = lang.Replace('-', '_');
-                if (lang.StartsWith("zh"))
+                switch (lang.Length < 2 ? lang : lang.Substring(0, 2))
                 {
-                    return lang.StartsWith("zh_TW") || lang.StartsWith("zh_HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                    case "zh": return lang.StartsWith("zh_TW") || lang.StartsWith("zh_HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                    case "fr": return SystemLanguage.French;
+                    case "de": return SystemLanguage.German;
+                    case "ja": return SystemLanguage.Japanese;
+                    case "ko": return SystemLanguage.Korean;
+                    case "es": return SystemLanguage.Spanish;
+                    default: return SystemLanguage.English;
                 }
-                string[] codes = { "fr", "de", "ja", "ko", "es", "it", "pt", "ru", "nl", "pl", "tr", "sv", "th", "vi", "ar", "id" };
-                SystemLanguage[] languages = { SystemLanguage.French, SystemLanguage.German, SystemLanguage.Japanese, SystemLanguage.Korean, SystemLanguage.Spanish, SystemLanguage.Italian, SystemLanguage.Portuguese, SystemLanguage.Russian, SystemLanguage.Dutch, SystemLanguage.Polish, SystemLanguage.Turkish, SystemLanguage.Swedish, SystemLanguage.Thai, SystemLanguage.Vietnamese, SystemLanguage.Arabic, SystemLanguage.Indonesian };
-                for (int i = 0; i < codes.Length; i++)
-                {
-                    if (lang.StartsWith(codes[i]))
-                    {
-                        return languages[i];
-                    }
-                }
-                return SystemLanguage.English;
             }
         }
 
@@ -186,16 +174,6 @@ namespace UnityEngine
         {
             get { return Engine.frameTime; }
         }
-
-        public static float time
-        {
-            get { return (float)_time; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)_time; }
-        }
     }
 
     /// <summary>
@@ -216,7 +194,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
     }
 

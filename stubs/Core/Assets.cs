@@ -3,26 +3,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// Text or bytes of a .txt, .json, .csv or .bytes file.
+    /// The text of a .txt, .json or .csv file.
     /// </summary>
     public class TextAsset : Object
     {
-        internal byte[] _bytes;
+        internal string _text;
 
         public string text
         {
-            get { return Encoding.UTF8.GetString(_bytes); }
-        }
-
-        public byte[] bytes
-        {
-            get { return _bytes; }
+            get { return _text; }
         }
     }
 
@@ -84,28 +78,23 @@ namespace UnityEngine
     /// </summary>
     public static class Resources
     {
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
-        }
-
         /// <summary>
         /// "Assets/Resources/path" with any extension that exists.
         /// </summary>
-        public static Object Load(string path, Type systemTypeInstance)
+        public static T Load<T>(string path) where T : Object
         {
             var assetPath = "Assets/Resources/" + path;
             var full = Assets.FullPath(assetPath);
             var dir = Path.GetDirectoryName(full);
             if (Directory.Exists(dir))
             {
-                var file = Directory.GetFiles(dir, Path.GetFileName(full) + ".*").Where(f => !f.EndsWith(".meta")).OrderBy(f => f).FirstOrDefault();
+                var file = Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault();
                 if (file != null)
                 {
                     assetPath += Path.GetExtension(file);
                 }
             }
-            return Assets.Load(assetPath, systemTypeInstance);
+            return (T)Assets.Load(assetPath, typeof(T));
         }
     }
 
@@ -116,27 +105,17 @@ namespace UnityEngine
     {
         internal List<string> _paths = new List<string>();
 
-        public static AssetBundle LoadFromFile(string path)
+        /// <summary>
+        /// Read at once, done on a later frame.
+        /// </summary>
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
-            if (!File.Exists(path))
-            {
-                Debug.LogError("Unable to open archive file: " + path);
-                return null;
-            }
             var bundle = new AssetBundle { _name = Path.GetFileName(path) };
             foreach (var a in JObject.Parse(File.ReadAllText(path))["assets"])
             {
                 bundle._paths.Add((string)a["path"]);
             }
-            return bundle;
-        }
-
-        /// <summary>
-        /// Done on a later frame.
-        /// </summary>
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-        {
-            var request = new AssetBundleCreateRequest { _assetBundle = LoadFromFile(path) };
+            var request = new AssetBundleCreateRequest { assetBundle = bundle };
             Engine._pendingOperations.Add(request);
             return request;
         }
@@ -165,12 +144,7 @@ namespace UnityEngine
 
     public class AssetBundleCreateRequest : AsyncOperation
     {
-        internal AssetBundle _assetBundle;
-
-        public AssetBundle assetBundle
-        {
-            get { return isDone ? _assetBundle : null; }
-        }
+        public AssetBundle assetBundle { get; internal set; }
     }
 
     /// <summary>
@@ -179,7 +153,7 @@ namespace UnityEngine
     internal static class Assets
     {
         static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
-        static readonly string[] _textExtensions = { ".txt", ".json", ".csv", ".bytes" };
+        static readonly string[] _textExtensions = { ".txt", ".json", ".csv" };
 
         internal static string FullPath(string assetPath)
         {
@@ -199,34 +173,22 @@ namespace UnityEngine
             var ext = Path.GetExtension(path).ToLowerInvariant();
             var full = FullPath(path);
             bool text = _textExtensions.Contains(ext), view = ext == ".prefab" || ext == ".asset" || ext == ".playable";
-            if (ext == ".unity" || (text || view) && !File.Exists(full))
+            if ((text || view) && !File.Exists(full))
             {
                 return null;
             }
             if (text)
             {
-                return Cached(path, () => new TextAsset { _name = Path.GetFileNameWithoutExtension(path), _bytes = File.ReadAllBytes(full) }, type);
+                return Cached(path, () => new TextAsset { _name = Path.GetFileNameWithoutExtension(path), _text = File.ReadAllText(full) }, type);
             }
             if (ext == ".prefab")
             {
                 var root = (GameObject)Cached(path, () => ViewLoader.LoadPrefab(path), typeof(GameObject));
-                return root == null || type.IsInstanceOfType(root) ? root : typeof(Component).IsAssignableFrom(type) ? root.GetComponent(type) : null;
+                return type.IsInstanceOfType(root) ? root : root.GetComponent(type);
             }
-            if (ext == ".asset" || ext == ".playable")
+            if (view)
             {
                 return Cached(path, () => ViewLoader.LoadScriptable(path), type);
-            }
-            if (type == typeof(Texture))
-            {
-                type = typeof(Texture2D);
-            }
-            if (type == typeof(Object))
-            {
-                type = ext == ".mp3" || ext == ".wav" || ext == ".ogg" ? typeof(AudioClip) : ext == ".controller" ? typeof(RuntimeAnimatorController) : ext == ".mat" ? typeof(Material) : typeof(Texture2D);
-            }
-            if (!IsPlaceholder(type))
-            {
-                return null;
             }
             return Cached(path + "|" + type.Name, () =>
             {
@@ -238,11 +200,6 @@ namespace UnityEngine
                 }
                 return o;
             }, type);
-        }
-
-        static bool IsPlaceholder(Type type)
-        {
-            return type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(AudioClip) || type == typeof(RuntimeAnimatorController) || type == typeof(Material);
         }
 
         static Object Cached(string key, Func<Object> make, Type type)

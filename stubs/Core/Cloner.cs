@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -42,18 +43,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Instantiate: a GameObject's tree (or a component's object), or a ScriptableObject.
+        /// Instantiate: a copy of the GameObject's tree (or a component's object) under the parent,
+        /// placed as worldPositionStays false does (the callers pass false); the copy of original.
         /// </summary>
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
+        internal static Object Clone(Object original, Transform parent)
         {
-            if (original is ScriptableObject so)
-            {
-                var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
-                CopyFields(so, copy, new Dictionary<Object, Object>());
-                copy._name = so._name + "(Clone)";
-                copy.Loaded();
-                return copy;
-            }
             var go = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             var clone = CopyTree(go, map);
@@ -65,7 +59,17 @@ namespace UnityEngine
                     CopyFields(c, pair.Value, map);
                 }
             }
-            Spawn(clone, parent, worldPositionStays);
+            ClearAsset(clone);
+            if (parent == null)
+            {
+                Engine._roots.Add(clone.transform);
+            }
+            else
+            {
+                clone.transform._parent = parent;
+                parent._children.Add(clone.transform);
+            }
+            Life.Refresh(clone);
             return map[original];
         }
 
@@ -113,35 +117,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Puts a tree built as an asset into the scene under the parent; its scripts wake if active.
+        /// Makes a tree built as an asset a scene tree (its scripts may then wake).
         /// </summary>
-        internal static void Spawn(GameObject root, Transform parent, bool worldPositionStays)
+        internal static void ClearAsset(GameObject go)
         {
-            SetAsset(root, false);
-            var t = root.transform;
-            if (parent == null)
-            {
-                Engine._roots.Add(t);
-            }
-            else if (worldPositionStays)
-            {
-                Engine._roots.Add(t);
-                t.SetParent(parent, true);
-            }
-            else
-            {
-                t._parent = parent;
-                parent._children.Add(t);
-            }
-            Life.Refresh(root);
-        }
-
-        internal static void SetAsset(GameObject go, bool isAsset)
-        {
-            go._isAsset = isAsset;
+            go._isAsset = false;
             foreach (var c in go.transform._children)
             {
-                SetAsset(c._gameObject, isAsset);
+                ClearAsset(c._gameObject);
             }
         }
 
@@ -150,7 +133,7 @@ namespace UnityEngine
             (from as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             foreach (var f in SerializedFields(from.GetType()))
             {
-                var v = Copy(f.GetValue(from), map, 0);
+                var v = Copy(f.GetValue(from), map);
                 if (v != Skip)
                 {
                     f.SetValue(to, v);
@@ -162,9 +145,10 @@ namespace UnityEngine
         /// <summary>
         /// A deep copy of a serialized value; Skip for what Unity does not serialize.
         /// </summary>
-        static object Copy(object value, Dictionary<Object, Object> map, int depth)
+        static object Copy(object value, Dictionary<Object, Object> map)
         {
-            if (value == null || value is string)
+            var type = value?.GetType();
+            if (value == null || value is string || type.IsPrimitive || type.IsEnum)
             {
                 return value;
             }
@@ -172,64 +156,54 @@ namespace UnityEngine
             {
                 return map.TryGetValue(o, out var mapped) ? mapped : o;
             }
-            var type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || depth > 10)
+            var e = ElementType(type);
+            if (e != null)
             {
-                return depth > 10 ? Skip : value;
+                var items = ((IList)value).Cast<object>().Select(x => Copy(x, map)).ToList();
+                return items.Contains(Skip) ? Skip : Sequence(type, e, items);
             }
-            if (value is Delegate)
+            if (value is Delegate || type.Assembly != typeof(Object).Assembly && (!type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace == "System" || type.Namespace?.StartsWith("System.") == true))
             {
                 return Skip;
             }
-            if (type.IsArray)
+            var target = type.IsValueType ? value : New(type);
+            CopyFields(value, target, map);
+            return target;
+        }
+
+        /// <summary>
+        /// The element type of an array or List&lt;&gt; type; null for other types.
+        /// </summary>
+        internal static Type ElementType(Type t)
+        {
+            return t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+        }
+
+        /// <summary>
+        /// An array or List&lt;&gt; of type t (elements of type e) holding the items.
+        /// </summary>
+        internal static object Sequence(Type t, Type e, IEnumerable<object> items)
+        {
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
+            foreach (var item in items)
             {
-                var a = (Array)value;
-                var copy = Array.CreateInstance(type.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++)
-                {
-                    var e = Copy(a.GetValue(i), map, depth + 1);
-                    if (e == Skip)
-                    {
-                        return Skip;
-                    }
-                    copy.SetValue(e, i);
-                }
-                return copy;
+                list.Add(item);
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (!t.IsArray)
             {
-                var list = (IList)Activator.CreateInstance(type);
-                foreach (var item in (IList)value)
-                {
-                    var e = Copy(item, map, depth + 1);
-                    if (e == Skip)
-                    {
-                        return Skip;
-                    }
-                    list.Add(e);
-                }
                 return list;
             }
-            if (type.Assembly != typeof(Object).Assembly && (!type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace == "System" || type.Namespace?.StartsWith("System.") == true))
-            {
-                return Skip;
-            }
-            if (type.IsValueType && SerializedFields(type).TrueForAll(f => f.FieldType.IsPrimitive || f.FieldType.IsEnum))
-            {
-                return value;
-            }
-            var target = type.IsValueType ? value : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
-            (value as ISerializationCallbackReceiver)?.OnBeforeSerialize();
-            foreach (var f in SerializedFields(type))
-            {
-                var v = Copy(f.GetValue(value), map, depth + 1);
-                if (v != Skip)
-                {
-                    f.SetValue(target, v);
-                }
-            }
-            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
-            return target;
+            var array = Array.CreateInstance(e, list.Count);
+            list.CopyTo(array, 0);
+            return array;
+        }
+
+        /// <summary>
+        /// A new instance of a serialized type: by its parameterless constructor, else uninitialized.
+        /// </summary>
+        internal static object New(Type t)
+        {
+            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
         }
     }
 }

@@ -26,11 +26,6 @@ namespace UnityEngine
             return _gameObject._name;
         }
 
-        internal override void SetName(string value)
-        {
-            _gameObject._name = value;
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
@@ -49,14 +44,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return _gameObject.GetComponentInParent<T>();
-        }
-
-        internal override void DestroyNow()
-        {
-            if (!_destroyed && !(this is Transform))
-            {
-                Life.DestroyComponent(this);
-            }
         }
     }
 
@@ -117,16 +104,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Base of the values a coroutine may yield to wait.
-    /// </summary>
-    public class YieldInstruction
-    {
-    }
-
-    /// <summary>
     /// Resumes the coroutine after the given seconds of game time.
     /// </summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float _seconds;
 
@@ -137,40 +117,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// An operation finished on a later frame; coroutines may wait for it.
+    /// An operation finished on a later frame, raising completed then.
     /// </summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
-        bool _isDone;
-        Action<AsyncOperation> _completed;
-
-        public bool isDone
-        {
-            get { return _isDone; }
-        }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (_isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    _completed += value;
-                }
-            }
-            remove { _completed -= value; }
-        }
+        public event Action<AsyncOperation> completed;
 
         internal void Finish()
         {
-            _isDone = true;
-            var c = _completed;
-            _completed = null;
-            c?.Invoke(this);
+            completed?.Invoke(this);
         }
     }
 }

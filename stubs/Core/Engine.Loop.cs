@@ -31,7 +31,6 @@ namespace UnityEngine
                 }
                 return _assetsRoot;
             }
-            set { _assetsRoot = value; }
         }
 
         static string FindAssets(string dir)
@@ -100,9 +99,9 @@ namespace UnityEngine
                     Life.Send(b, "LateUpdate");
                 }
             }
-            foreach (var handler in frameEnded?.GetInvocationList() ?? new Delegate[0])
+            if (frameEnded != null)
             {
-                Guard((Action)handler);
+                Guard(frameEnded);
             }
             while (_pendingDestroy.Count > 0)
             {
@@ -113,7 +112,6 @@ namespace UnityEngine
                     Object.DestroyImmediate(o);
                 }
             }
-            _keysDown.Clear();
         }
 
         /// <summary>
@@ -135,10 +133,6 @@ namespace UnityEngine
         {
             foreach (var co in _coroutines.ToArray())
             {
-                if (!co.done && !(co.owner && co.owner._gameObject.activeInHierarchy))
-                {
-                    co.done = true;
-                }
                 if (co.Ready())
                 {
                     co.Resume();

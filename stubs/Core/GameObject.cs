@@ -19,35 +19,24 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
+        /// <summary>
+        /// A new object with a RectTransform when asked (the callers ask for nothing else).
+        /// </summary>
+        public GameObject(string name, params Type[] components) : this(name, false, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
-            foreach (var t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         internal GameObject(string name, bool isAsset, bool rect)
         {
             _name = name;
             _isAsset = isAsset;
-            SetTransform(rect ? new RectTransform() : new Transform());
+            _transform = rect ? new RectTransform() : new Transform();
+            _transform._gameObject = this;
+            _components.Add(_transform);
             if (!isAsset)
             {
                 Engine._roots.Add(_transform);
             }
-        }
-
-        internal void SetTransform(Transform t)
-        {
-            if (_transform != null)
-            {
-                t.CopyFrom(_transform);
-                _components.Remove(_transform);
-            }
-            t._gameObject = this;
-            _transform = t;
-            _components.Insert(0, t);
         }
 
         public Transform transform
@@ -103,14 +92,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (componentType == typeof(RectTransform) || componentType == typeof(Transform))
-            {
-                if (componentType == typeof(RectTransform) && !(_transform is RectTransform))
-                {
-                    SetTransform(new RectTransform());
-                }
-                return _transform;
-            }
             var c = (Component)Activator.CreateInstance(componentType, true);
             c._gameObject = this;
             _components.Add(c);
@@ -158,23 +139,18 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>()
         {
-            return (T)(object)GetComponentInParent(typeof(T));
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
             for (var t = _transform; t != null; t = t._parent)
             {
                 if (t._gameObject.activeInHierarchy || t._gameObject._isAsset)
                 {
-                    var c = t._gameObject.GetComponent(type);
+                    var c = t._gameObject.GetComponent(typeof(T));
                     if (c)
                     {
-                        return c;
+                        return (T)(object)c;
                     }
                 }
             }
-            return null;
+            return default;
         }
 
         internal void CollectComponents<T>(Type type, List<T> list, bool children, bool includeInactive)
@@ -209,15 +185,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        internal override void DestroyNow()
-        {
-            if (_destroyed)
-            {
-                return;
-            }
-            Life.DestroyTree(this);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
             {
                 foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == name && m.GetParameters().Length == parameters && !m.ContainsGenericParameters)
+                    if (m.Name == name && m.GetParameters().Length == parameters)
                     {
                         found = m;
                         break;
@@ -40,21 +40,16 @@ namespace UnityEngine
         /// <summary>
         /// Calls the message if the script has it; an exception is logged, as Unity does.
         /// </summary>
-        internal static object Send(Object target, string name, object arg = null)
+        internal static void Send(Object target, string name, object arg = null)
         {
             var m = Find(target.GetType(), name);
-            if (m == null)
-            {
-                return null;
-            }
             try
             {
-                return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
+                m?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null);
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                Debug.LogException(e.InnerException);
-                return null;
+                Debug.LogException(e);
             }
         }
 
@@ -86,7 +81,7 @@ namespace UnityEngine
                 mb._awoken = true;
                 Send(mb, "Awake");
             }
-            bool live = mb._enabled && go.activeInHierarchy && !mb._destroyed;
+            bool live = mb._enabled && go.activeInHierarchy;
             if (live && !mb._live)
             {
                 mb._live = true;
@@ -114,25 +109,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyComponent(Component c)
-        {
-            if (c is MonoBehaviour mb)
-            {
-                if (mb._live)
-                {
-                    mb._live = false;
-                    Send(mb, "OnDisable");
-                }
-                if (mb._awoken)
-                {
-                    Send(mb, "OnDestroy");
-                }
-                StopCoroutines(mb);
-            }
-            c._destroyed = true;
-            c._gameObject._components.Remove(c);
-        }
-
         /// <summary>
         /// Ends the object and its children at once: OnDisable, OnDestroy, then out of the tree.
         /// </summary>
@@ -154,9 +130,22 @@ namespace UnityEngine
         {
             foreach (var c in go._components.ToArray())
             {
+                if (c is MonoBehaviour mb)
+                {
+                    if (mb._live)
+                    {
+                        mb._live = false;
+                        Send(mb, "OnDisable");
+                    }
+                    if (mb._awoken)
+                    {
+                        Send(mb, "OnDestroy");
+                    }
+                    StopCoroutines(mb);
+                }
                 if (!(c is Transform))
                 {
-                    DestroyComponent(c);
+                    c._destroyed = true;
                 }
             }
             foreach (var child in go.transform._children.ToArray())

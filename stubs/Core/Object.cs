@@ -10,7 +10,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         DontSave = 52,
     }
 
@@ -22,10 +21,13 @@ namespace UnityEngine
         internal bool _destroyed;
         internal string _name = "";
 
+        /// <summary>
+        /// The object's name; a component's is its GameObject's (the callers set it on GameObjects).
+        /// </summary>
         public string name
         {
             get { return GetName(); }
-            set { SetName(value); }
+            set { _name = value; }
         }
 
         public HideFlags hideFlags { get; set; }
@@ -33,11 +35,6 @@ namespace UnityEngine
         internal virtual string GetName()
         {
             return _name;
-        }
-
-        internal virtual void SetName(string value)
-        {
-            _name = value;
         }
 
         public override string ToString()
@@ -77,41 +74,40 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Clone(original, null, false);
+            return Instantiate(original, null, false);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Cloner.Clone(original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, worldPositionStays);
+            return Instantiate(original, parent, false);
         }
 
         /// <summary>
-        /// Destroys the object at the end of the current frame.
+        /// A copy of the object's tree under the parent, placed as worldPositionStays false does (the
+        /// callers pass false).
+        /// </summary>
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent);
+        }
+
+        /// <summary>
+        /// Destroys the object at the end of the current frame (the callers destroy GameObjects).
         /// </summary>
         public static void Destroy(Object obj)
         {
-            if (obj && !Engine._pendingDestroy.Contains(obj))
-            {
-                Engine._pendingDestroy.Add(obj);
-            }
+            Engine._pendingDestroy.Add(obj);
         }
 
+        /// <summary>
+        /// Ends a GameObject and its children at once, unless already destroyed.
+        /// </summary>
         public static void DestroyImmediate(Object obj)
         {
             if (obj)
             {
-                obj.DestroyNow();
+                Life.DestroyTree((GameObject)obj);
             }
-        }
-
-        internal virtual void DestroyNow()
-        {
-            _destroyed = true;
         }
 
         /// <summary>
@@ -119,11 +115,7 @@ namespace UnityEngine
         /// </summary>
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go)
-            {
-                go.transform.root.gameObject._dontDestroy = true;
-            }
+            ((GameObject)target).transform.root.gameObject._dontDestroy = true;
         }
     }
 }

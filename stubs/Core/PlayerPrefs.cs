@@ -33,7 +33,7 @@ namespace UnityEngine
                     {
                         foreach (var p in JObject.Parse(File.ReadAllText(file)).Properties())
                         {
-                            _values[p.Name] = p.Value.Type == JTokenType.Integer ? (int)p.Value : p.Value.Type == JTokenType.Float ? (float)p.Value : (object)(string)p.Value;
+                            _values[p.Name] = p.Value.Type == JTokenType.Integer ? (int)p.Value : (object)(string)p.Value;
                         }
                     }
                 }
@@ -49,7 +49,7 @@ namespace UnityEngine
         static void Set(string key, object value)
         {
             values[key] = value;
-            Save();
+            File.WriteAllText(file, JsonConvert.SerializeObject(values, Formatting.Indented));
         }
 
         static T Get<T>(string key, T defaultValue)
@@ -58,11 +58,6 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0)
         {
             return Get(key, defaultValue);
         }
@@ -77,36 +72,9 @@ namespace UnityEngine
             Set(key, value);
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, value);
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, value);
-        }
-
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            values.Clear();
-            Save();
-        }
-
-        public static void Save()
-        {
-            File.WriteAllText(file, JsonConvert.SerializeObject(values, Formatting.Indented));
         }
     }
 
@@ -140,11 +108,6 @@ namespace UnityEngine
         public static object FromJson(string json, Type type)
         {
             return JsonConvert.DeserializeObject(json, type, _settings);
-        }
-
-        public static T FromJson<T>(string json)
-        {
-            return (T)FromJson(json, typeof(T));
         }
     }
 }

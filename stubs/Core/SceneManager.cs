@@ -4,7 +4,6 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode
     {
         Single = 0,
-        Additive = 1,
     }
 
     /// <summary>
@@ -12,13 +11,8 @@ namespace UnityEngine.SceneManagement
     /// </summary>
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName)
-        {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
         /// <summary>
-        /// Loads at once: in Single mode the objects before end (DontDestroyOnLoad ones stay); the new objects wake (Awake, OnEnable).
+        /// Loads at once: the objects before end (DontDestroyOnLoad ones stay); the new objects wake (Awake, OnEnable).
         /// </summary>
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
@@ -28,20 +22,17 @@ namespace UnityEngine.SceneManagement
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
                 return;
             }
-            if (mode == LoadSceneMode.Single)
+            foreach (var t in Engine._roots.ToArray())
             {
-                foreach (var t in Engine._roots.ToArray())
+                if (!t._gameObject._dontDestroy)
                 {
-                    if (!t._gameObject._dontDestroy)
-                    {
-                        Object.DestroyImmediate(t._gameObject);
-                    }
+                    Object.DestroyImmediate(t._gameObject);
                 }
             }
             var roots = ViewLoader.LoadScene(path);
             foreach (var go in roots)
             {
-                Cloner.SetAsset(go, false);
+                Cloner.ClearAsset(go);
                 Engine._roots.Add(go.transform);
             }
             foreach (var go in roots)

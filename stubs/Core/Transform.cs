@@ -15,25 +15,6 @@ namespace UnityEngine
         internal Transform _parent;
         internal List<Transform> _children = new List<Transform>();
 
-        internal virtual void CopyFrom(Transform t)
-        {
-            _localPosition = t._localPosition;
-            _localRotation = t._localRotation;
-            _localScale = t._localScale;
-            _parent = t._parent;
-            _children = t._children;
-            foreach (var c in _children)
-            {
-                c._parent = this;
-            }
-            var siblings = Siblings(t);
-            int i = siblings.IndexOf(t);
-            if (i >= 0)
-            {
-                siblings[i] = this;
-            }
-        }
-
         static List<Transform> Siblings(Transform t)
         {
             return t._parent != null ? t._parent._children : Engine._roots;
@@ -57,9 +38,11 @@ namespace UnityEngine
             set { _localScale = value; }
         }
 
+        /// <summary>
+        /// Sets the rotation from Euler angles in degrees (the callers only set it).
+        /// </summary>
         public Vector3 localEulerAngles
         {
-            get { return _localRotation.eulerAngles; }
             set { _localRotation = Quaternion.Euler(value); }
         }
 
@@ -107,7 +90,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return _parent; }
-            set { SetParent(value, true); }
         }
 
         public Transform root
@@ -147,11 +129,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == _parent)
@@ -160,27 +137,20 @@ namespace UnityEngine
             }
             var go = _gameObject;
             bool wasActive = go.activeInHierarchy;
-            Matrix4x4 world = default;
+            Vector3 worldPosition = default, scale = default;
             Quaternion worldRotation = default;
-            Vector3 scale = default;
             if (worldPositionStays)
             {
-                world = localToWorldMatrix;
+                worldPosition = position;
                 worldRotation = rotation;
                 scale = lossyScale;
             }
-            if (_parent != null || !go._isAsset)
-            {
-                Siblings(this).Remove(this);
-            }
+            Siblings(this).Remove(this);
             _parent = parent;
-            if (parent != null || !go._isAsset)
-            {
-                Siblings(this).Add(this);
-            }
+            Siblings(this).Add(this);
             if (worldPositionStays)
             {
-                _localPosition = parent == null ? world.MultiplyPoint3x4(Vector3.zero) : parent.worldToLocalMatrix.MultiplyPoint3x4(world.MultiplyPoint3x4(Vector3.zero));
+                position = worldPosition;
                 rotation = worldRotation;
                 var ps = parent == null ? Vector3.one : parent.lossyScale;
                 _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));

@@ -1,6 +1,5 @@
 // Stand-in for Unity's reading of prefabs, scenes and ScriptableObject assets: plain JSON views (headless; see README).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,7 +26,7 @@ namespace UnityEngine
                 return type;
             }
             _all = _all ?? typeof(Object).Assembly.GetTypes().Concat(Assembly.Load("Assembly-CSharp").GetTypes()).ToList();
-            type = _all.Find(t => t.FullName.Replace('+', '.') == name) ?? _all.Find(t => t.Name == name);
+            type = _all.Find(t => t.FullName == name) ?? _all.Find(t => t.Name == name);
             if (type == null)
             {
                 Debug.LogError("View: no type named " + name);
@@ -43,15 +42,18 @@ namespace UnityEngine
         {
             public string path;
             public List<GameObject> roots = new List<GameObject>();
-            public bool scene;
             public List<KeyValuePair<object, JObject>> pending = new List<KeyValuePair<object, JObject>>();
+        }
+
+        static JObject Read(string path)
+        {
+            return JObject.Parse(File.ReadAllText(Assets.FullPath(path)));
         }
 
         internal static GameObject LoadPrefab(string path)
         {
             var ctx = new Context { path = path };
-            var json = JObject.Parse(File.ReadAllText(Assets.FullPath(path)));
-            var root = Build(json, null, ctx, Path.GetFileNameWithoutExtension(path));
+            var root = Build(Read(path), null, ctx, Path.GetFileNameWithoutExtension(path));
             ctx.roots.Add(root);
             Assets.Register(path, root);
             SetPending(ctx);
@@ -63,9 +65,8 @@ namespace UnityEngine
         /// </summary>
         internal static List<GameObject> LoadScene(string path)
         {
-            var ctx = new Context { path = path, scene = true };
-            var json = JObject.Parse(File.ReadAllText(Assets.FullPath(path)));
-            foreach (JObject o in json["roots"])
+            var ctx = new Context { path = path };
+            foreach (JObject o in Read(path)["roots"])
             {
                 ctx.roots.Add(Build(o, null, ctx, "GameObject"));
             }
@@ -76,20 +77,17 @@ namespace UnityEngine
         internal static ScriptableObject LoadScriptable(string path)
         {
             var ctx = new Context { path = path };
-            var json = JObject.Parse(File.ReadAllText(Assets.FullPath(path)));
-            var so = Scriptable(json, typeof(ScriptableObject), ctx, path);
+            var so = Scriptable(Read(path), ctx, path);
             SetPending(ctx);
             return so;
         }
 
-        static ScriptableObject Scriptable(JObject json, Type fieldType, Context ctx, string path)
+        /// <summary>
+        /// A ScriptableObject of the JSON's "type"; its fields are set with the file's pending ones.
+        /// </summary>
+        static ScriptableObject Scriptable(JObject json, Context ctx, string path)
         {
-            var type = FindType((string)json["type"]);
-            if (type == null || !fieldType.IsAssignableFrom(type))
-            {
-                return null;
-            }
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            var so = (ScriptableObject)Activator.CreateInstance(FindType((string)json["type"]), true);
             so._name = (string)json["name"] ?? (path == null ? "" : Path.GetFileNameWithoutExtension(path));
             if (path != null)
             {
@@ -105,7 +103,7 @@ namespace UnityEngine
             bool rect = components.Any(c => (string)c["type"] == "RectTransform");
             var go = new GameObject((string)json["name"] ?? defaultName, true, rect);
             go._activeSelf = (bool?)json["active"] ?? true;
-            go.tag = (string)json["tag"] ?? "Untagged";
+            go.tag = (string)json["tag"] ?? go.tag;
             if (parent != null)
             {
                 go.transform._parent = parent;
@@ -174,7 +172,7 @@ namespace UnityEngine
                 {
                     property.SetValue(target, Convert(p.Value, property.PropertyType, ctx));
                 }
-                else if (p.Name != "name" || target is Object)
+                else
                 {
                     Debug.LogWarning("View " + ctx.path + ": " + type.Name + " has no field " + p.Name);
                 }
@@ -193,15 +191,15 @@ namespace UnityEngine
         {
             if (v.Type == JTokenType.Null)
             {
-                return t.IsValueType ? Activator.CreateInstance(t) : null;
+                return null;
             }
             if (typeof(Object).IsAssignableFrom(t))
             {
-                return v is JObject o ? Scriptable(o, t, ctx, null) : Reference((string)v, t, ctx);
+                return v is JObject o ? Scriptable(o, ctx, null) : Reference((string)v, t, ctx);
             }
             if (t.IsEnum)
             {
-                return v.Type == JTokenType.String ? Enum.Parse(t, (string)v) : Enum.ToObject(t, (int)v);
+                return Enum.Parse(t, (string)v);
             }
             if (t == typeof(Vector2))
             {
@@ -210,18 +208,6 @@ namespace UnityEngine
             if (t == typeof(Vector3))
             {
                 return new Vector3(F(v, 0), F(v, 1), F(v, 2));
-            }
-            if (t == typeof(Vector4))
-            {
-                return new Vector4(F(v, 0), F(v, 1), F(v, 2), F(v, 3));
-            }
-            if (t == typeof(Vector2Int))
-            {
-                return new Vector2Int((int)F(v, 0), (int)F(v, 1));
-            }
-            if (t == typeof(Rect))
-            {
-                return new Rect(F(v, 0), F(v, 1), F(v, 2), F(v, 3));
             }
             if (t == typeof(Color))
             {
@@ -232,26 +218,14 @@ namespace UnityEngine
                 }
                 return new Color(F(v, 0), F(v, 1), F(v, 2), ((JArray)v).Count > 3 ? F(v, 3) : 1);
             }
-            if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+            var e = Cloner.ElementType(t);
+            if (e != null)
             {
-                var e = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                var items = v.Select(x => Convert(x, e, ctx)).ToList();
-                if (t.IsArray)
-                {
-                    var array = Array.CreateInstance(e, items.Count);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        array.SetValue(items[i], i);
-                    }
-                    return array;
-                }
-                var list = (IList)Activator.CreateInstance(t);
-                items.ForEach(x => list.Add(x));
-                return list;
+                return Cloner.Sequence(t, e, v.Select(x => Convert(x, e, ctx)));
             }
-            if (v is JObject json && !t.IsPrimitive && t != typeof(string))
+            if (v is JObject json)
             {
-                var target = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                var target = Cloner.New(t);
                 SetFields(target, json, ctx);
                 (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
                 return target;
@@ -279,8 +253,8 @@ namespace UnityEngine
                 t = FindType(path.Substring(colon + 1));
                 path = path.Substring(0, colon);
             }
-            Transform found = null;
-            if (ctx.scene)
+            Transform found;
+            if (ctx.path.EndsWith(".unity"))
             {
                 var parts = path.Split(new[] { '/' }, 2);
                 found = ctx.roots.Find(r => r._name == parts[0])?.transform;
@@ -289,7 +263,7 @@ namespace UnityEngine
                     found = found.Find(parts[1]);
                 }
             }
-            else if (ctx.roots.Count > 0)
+            else
             {
                 found = path == "" ? ctx.roots[0].transform : ctx.roots[0].transform.Find(path);
             }

@@ -50,9 +50,7 @@ namespace UnityEditor
                     var hash = File.Exists(full) ? Convert.ToHexString(SHA1.HashData(File.ReadAllBytes(full))).ToLowerInvariant() : "";
                     assets.Add(new { path, hash });
                 }
-                var file = Path.Combine(outputPath, build.assetBundleName);
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, JsonConvert.SerializeObject(new { assets }, Formatting.Indented));
+                File.WriteAllText(Path.Combine(outputPath, build.assetBundleName), JsonConvert.SerializeObject(new { assets }, Formatting.Indented));
             }
         }
     }

@@ -24,16 +24,6 @@ namespace UnityEngine.EventSystems
                 }
                 return _current;
             }
-            set => _current = value;
-        }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            if (!_current)
-            {
-                _current = this;
-            }
         }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
@@ -54,17 +44,11 @@ namespace UnityEngine.EventSystems
                     var root = canvas.rootCanvas;
                     if (RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, p, root.worldCamera) && g.Raycast(p, root.worldCamera))
                     {
-                        raycastResults.Add(new RaycastResult { gameObject = go, depth = depth, sortingOrder = root.sortingOrder, screenPosition = p });
+                        raycastResults.Add(new RaycastResult { gameObject = go, depth = depth, sortingOrder = root.sortingOrder });
                     }
                 }
             });
             raycastResults.Sort((a, b) => a.sortingOrder != b.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.depth.CompareTo(a.depth));
-            for (int i = 0; i < raycastResults.Count; i++)
-            {
-                var r = raycastResults[i];
-                r.index = i;
-                raycastResults[i] = r;
-            }
         }
     }
 }

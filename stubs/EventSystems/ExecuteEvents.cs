@@ -63,13 +63,11 @@ namespace UnityEngine.EventSystems
             return null;
         }
 
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => GetHandlers<T>(go).Count > 0;
-
         public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
         {
             for (var t = root ? root.transform : null; t != null; t = t.parent)
             {
-                if (CanHandleEvent<T>(t.gameObject))
+                if (GetHandlers<T>(t.gameObject).Count > 0)
                 {
                     return t.gameObject;
                 }

@@ -12,10 +12,6 @@ namespace UnityEngine.EventSystems
 
         protected virtual void Start() { }
 
-        protected virtual void OnDisable() { }
-
-        protected virtual void OnDestroy() { }
-
         protected virtual void OnRectTransformDimensionsChange() { }
 
         protected virtual void OnValidate() { }

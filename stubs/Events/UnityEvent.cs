@@ -20,10 +20,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => _calls += call;
 
-        public void RemoveListener(UnityAction call) => _calls -= call;
-
-        public void RemoveAllListeners() => _calls = null;
-
         public void Invoke() => _calls?.Invoke();
     }
 
@@ -38,46 +34,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => _calls += call;
 
-        public void RemoveListener(UnityAction<T0> call) => _calls -= call;
-
-        public void RemoveAllListeners() => _calls = null;
-
         public void Invoke(T0 arg0) => _calls?.Invoke(arg0);
-    }
-
-    /// <summary>
-    /// A two argument event.
-    /// </summary>
-    [Serializable]
-    public class UnityEvent<T0, T1>
-    {
-        [NonSerialized]
-        UnityAction<T0, T1> _calls;
-
-        public void AddListener(UnityAction<T0, T1> call) => _calls += call;
-
-        public void RemoveListener(UnityAction<T0, T1> call) => _calls -= call;
-
-        public void RemoveAllListeners() => _calls = null;
-
-        public void Invoke(T0 arg0, T1 arg1) => _calls?.Invoke(arg0, arg1);
-    }
-
-    /// <summary>
-    /// A three argument event.
-    /// </summary>
-    [Serializable]
-    public class UnityEvent<T0, T1, T2>
-    {
-        [NonSerialized]
-        UnityAction<T0, T1, T2> _calls;
-
-        public void AddListener(UnityAction<T0, T1, T2> call) => _calls += call;
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => _calls -= call;
-
-        public void RemoveAllListeners() => _calls = null;
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) => _calls?.Invoke(arg0, arg1, arg2);
     }
 }

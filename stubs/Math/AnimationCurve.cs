@@ -13,49 +13,20 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value)
-        {
-            this.time = time;
-            this.value = value;
-            inTangent = 0f;
-            outTangent = 0f;
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
     }
 
     /// <summary>
     /// A curve through keyframes (serialized as `keys`, sorted by time). Between two keys it is the
-    /// cubic Hermite curve of their values and tangents (an infinite tangent holds the value: a step);
-    /// before the first key and after the last it keeps the end value.
+    /// cubic Hermite curve of their values and tangents; before the first key and after the last it
+    /// keeps the end value.
     /// </summary>
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
 
-        public AnimationCurve()
-        {
-        }
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys;
-        }
-
         public float Evaluate(float time)
         {
-            if (keys.Length == 0)
-            {
-                return 0f;
-            }
             if (time <= keys[0].time)
             {
                 return keys[0].value;
@@ -70,12 +41,7 @@ namespace UnityEngine
                 return keys[i - 1].value;
             }
             Keyframe k0 = keys[i - 1], k1 = keys[i];
-            float dt = k1.time - k0.time;
-            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent) || dt <= 0f)
-            {
-                return k0.value;
-            }
-            float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
+            float dt = k1.time - k0.time, s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
             return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * dt * k0.outTangent
                 + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
         }

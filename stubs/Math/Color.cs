@@ -8,7 +8,7 @@ namespace UnityEngine
     /// An RGBA colour, components 0..1.
     /// </summary>
     [Serializable]
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public float r;
         public float g;
@@ -36,19 +36,16 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
-        public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-        public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-
         /// <summary>
         /// True when the two colours are approximately equal.
         /// </summary>
         public static bool operator ==(Color lhs, Color rhs)
         {
-            return (Vector4)lhs == (Vector4)rhs;
+            float dr = lhs.r - rhs.r, dg = lhs.g - rhs.g, db = lhs.b - rhs.b, da = lhs.a - rhs.a;
+            return dr * dr + dg * dg + db * db + da * da < 1E-10f;
         }
 
         public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
-        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
 
         public static implicit operator Color32(Color c)
         {
@@ -60,8 +57,7 @@ namespace UnityEngine
             return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f);
         }
 
-        public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
-        public override bool Equals(object other) { return other is Color c && Equals(c); }
+        public override bool Equals(object other) { return other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
         public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 
         public override string ToString()
@@ -106,34 +102,14 @@ namespace UnityEngine
     public static class ColorUtility
     {
         /// <summary>
-        /// Parses "#RGB", "#RGBA", "#RRGGBB" or "#RRGGBBAA" (alpha 1 when not given).
+        /// Parses "#RRGGBB" or "#RRGGBBAA" (alpha 1 when not given).
         /// </summary>
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
-            color = new Color(0f, 0f, 0f, 1f);
-            if (htmlString == null || !htmlString.StartsWith("#") || !uint.TryParse(htmlString.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint v))
-            {
-                return false;
-            }
-            int n = htmlString.Length - 1;
-            if (n == 3 || n == 4)
-            {
-                // Each digit doubled: #F80 = #FF8800.
-                uint w = 0;
-                for (int i = n - 1; i >= 0; i--)
-                {
-                    w = (w << 8) | (((v >> (i * 4)) & 0xF) * 0x11);
-                }
-                v = w;
-                n *= 2;
-            }
-            if (n == 6)
+            uint v = uint.Parse(htmlString.Substring(1), NumberStyles.HexNumber);
+            if (htmlString.Length == 7)
             {
                 v = (v << 8) | 0xFF;
-            }
-            else if (n != 8)
-            {
-                return false;
             }
             color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
             return true;

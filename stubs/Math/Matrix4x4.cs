@@ -1,73 +1,21 @@
 // Stand-in for Unity's UnityEngine.Matrix4x4 (headless; see README).
 using System;
+using N = System.Numerics;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// A 4x4 transform matrix (column vectors: point' = M * point), fields mRowColumn as Unity names them.
+    /// A 4x4 transform matrix (column vectors: point' = M * point), kept as System.Numerics' matrix
+    /// of row vectors, its transpose: Unity's a * b is Numerics' b * a.
     /// </summary>
     [Serializable]
     public struct Matrix4x4
     {
-        public float m00, m10, m20, m30;
-        public float m01, m11, m21, m31;
-        public float m02, m12, m22, m32;
-        public float m03, m13, m23, m33;
-
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
+        N.Matrix4x4 _m;
 
         public static Matrix4x4 identity
         {
-            get { return new Matrix4x4(new Vector4(1f, 0f, 0f, 0f), new Vector4(0f, 1f, 0f, 0f), new Vector4(0f, 0f, 1f, 0f), new Vector4(0f, 0f, 0f, 1f)); }
-        }
-
-        /// <summary>
-        /// The element at [row, column].
-        /// </summary>
-        public float this[int row, int column]
-        {
-            get { return this[row + column * 4]; }
-            set { this[row + column * 4] = value; }
-        }
-
-        /// <summary>
-        /// The element at index (column-major, as Unity).
-        /// </summary>
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-                    case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-                    case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-                    case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
-                    case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
-                    case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
-                    case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
-                }
-            }
-        }
-
-        public Vector4 GetColumn(int index)
-        {
-            return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
+            get { return new Matrix4x4 { _m = N.Matrix4x4.Identity }; }
         }
 
         /// <summary>
@@ -75,8 +23,7 @@ namespace UnityEngine
         /// </summary>
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
-            Vector3 c0 = q * new Vector3(s.x, 0f, 0f), c1 = q * new Vector3(0f, s.y, 0f), c2 = q * new Vector3(0f, 0f, s.z);
-            return new Matrix4x4(new Vector4(c0.x, c0.y, c0.z, 0f), new Vector4(c1.x, c1.y, c1.z, 0f), new Vector4(c2.x, c2.y, c2.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
+            return new Matrix4x4 { _m = N.Matrix4x4.CreateScale(s.x, s.y, s.z) * N.Matrix4x4.CreateFromQuaternion(new N.Quaternion(q.x, q.y, q.z, q.w)) * N.Matrix4x4.CreateTranslation(pos.x, pos.y, pos.z) };
         }
 
         /// <summary>
@@ -84,93 +31,30 @@ namespace UnityEngine
         /// </summary>
         public Matrix4x4 inverse
         {
-            get
-            {
-                // Gauss-Jordan elimination with partial pivoting.
-                var a = new float[4, 8];
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++)
-                    {
-                        a[r, c] = this[r, c];
-                    }
-                    a[r, r + 4] = 1f;
-                }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++)
-                    {
-                        if (Mathf.Abs(a[r, c]) > Mathf.Abs(a[p, c])) p = r;
-                    }
-                    if (a[p, c] == 0f) return new Matrix4x4();
-                    for (int k = 0; k < 8; k++)
-                    {
-                        float t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t;
-                    }
-                    float d = a[c, c];
-                    for (int k = 0; k < 8; k++) a[c, k] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c) continue;
-                        float f = a[r, c];
-                        for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
-                    }
-                }
-                var m = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++) m[r, c] = a[r, c + 4];
-                }
-                return m;
-            }
+            get { return new Matrix4x4 { _m = N.Matrix4x4.Invert(_m, out var m) ? m : default }; }
         }
 
         /// <summary>
-        /// Transforms a point, with the projective divide.
-        /// </summary>
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-            return MultiplyPoint3x4(p) * w;
-        }
-
-        /// <summary>
-        /// Transforms a point by the affine part (fast; no projective divide).
+        /// Transforms a point by the affine part (no projective divide).
         /// </summary>
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
-            return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
+            var v = N.Vector3.Transform(new N.Vector3(p.x, p.y, p.z), _m);
+            return new Vector3(v.X, v.Y, v.Z);
         }
 
         /// <summary>
         /// Transforms a direction (no translation).
         /// </summary>
-        public Vector3 MultiplyVector(Vector3 v)
+        public Vector3 MultiplyVector(Vector3 p)
         {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
+            var v = N.Vector3.TransformNormal(new N.Vector3(p.x, p.y, p.z), _m);
+            return new Vector3(v.X, v.Y, v.Z);
         }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
-            var m = new Matrix4x4();
-            for (int r = 0; r < 4; r++)
-            {
-                for (int c = 0; c < 4; c++)
-                {
-                    m[r, c] = lhs[r, 0] * rhs[0, c] + lhs[r, 1] * rhs[1, c] + lhs[r, 2] * rhs[2, c] + lhs[r, 3] * rhs[3, c];
-                }
-            }
-            return m;
-        }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
+            return new Matrix4x4 { _m = rhs._m * lhs._m };
         }
     }
 }

@@ -8,7 +8,7 @@ namespace UnityEngine
     /// A 2D rectangle from its minimum corner (x, y) and its size.
     /// </summary>
     [Serializable]
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
         public float x;
         public float y;
@@ -49,13 +49,6 @@ namespace UnityEngine
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
-
-        public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
-        public static bool operator !=(Rect a, Rect b) { return !(a == b); }
-
-        public bool Equals(Rect other) { return x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height); }
-        public override bool Equals(object other) { return other is Rect r && Equals(r); }
-        public override int GetHashCode() { return HashCode.Combine(x, y, width, height); }
 
         public override string ToString()
         {

@@ -19,7 +19,6 @@ namespace UnityEngine
         }
 
         public static Vector2Int zero { get { return new Vector2Int(0, 0); } }
-        public static Vector2Int one { get { return new Vector2Int(1, 1); } }
         public static Vector2Int up { get { return new Vector2Int(0, 1); } }
         public static Vector2Int down { get { return new Vector2Int(0, -1); } }
         public static Vector2Int left { get { return new Vector2Int(-1, 0); } }

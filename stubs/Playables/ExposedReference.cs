@@ -8,33 +8,24 @@ namespace UnityEngine
     /// </summary>
     public interface IExposedPropertyTable
     {
-        Object GetReferenceValue(string id, out bool idValid);
+        Object GetReferenceValue(string id);
     }
 
     /// <summary>
     /// A reference from an asset to a scene object, by name in the resolving table.
-    /// Views set: exposedName (the name in the director's exposedReferences), defaultValue.
+    /// Views set: exposedName (the name in the director's exposedReferences).
     /// </summary>
     [Serializable]
     public struct ExposedReference<T> where T : Object
     {
         public string exposedName;
-        public Object defaultValue;
 
         /// <summary>
-        /// The table's object of that name, or defaultValue when the table has none.
+        /// The table's object of that name (null when it has none).
         /// </summary>
         public T Resolve(IExposedPropertyTable resolver)
         {
-            if (resolver != null)
-            {
-                var value = resolver.GetReferenceValue(exposedName, out bool valid);
-                if (valid)
-                {
-                    return value as T;
-                }
-            }
-            return defaultValue as T;
+            return resolver.GetReferenceValue(exposedName) as T;
         }
     }
 }

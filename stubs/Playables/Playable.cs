@@ -37,7 +37,7 @@ namespace UnityEngine.Playables
         /// <summary>
         /// Creates the playable with a new T.
         /// </summary>
-        public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0)
+        public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount)
         {
             return new ScriptPlayable<T> { _node = new PlayableNode { behaviour = new T() } };
         }
@@ -78,12 +78,10 @@ namespace UnityEngine.Playables
     }
 
     /// <summary>
-    /// Information about the frame being evaluated.
+    /// Information about the frame being evaluated (the callers read none).
     /// </summary>
     public struct FrameData
     {
-        public float deltaTime { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     /// <summary>
@@ -105,9 +103,9 @@ namespace UnityEngine.Playables
         /// <summary>
         /// Evaluates the clips at the director's current time.
         /// </summary>
-        public void Evaluate(float deltaTime = 0f)
+        public void Evaluate()
         {
-            _graph.Evaluate(_graph.director.time, deltaTime);
+            _graph.Evaluate(_graph.director.time);
         }
     }
 
@@ -134,9 +132,9 @@ namespace UnityEngine.Playables
         /// OnGraphStart first; then each clip: entering it plays it, inside it a frame is processed at
         /// its local time, leaving it past its end processes a last frame at its end and pauses it.
         /// </summary>
-        public void Evaluate(double time, float deltaTime)
+        public void Evaluate(double time)
         {
-            var info = new FrameData { deltaTime = deltaTime, weight = 1f };
+            var info = new FrameData();
             if (!started)
             {
                 started = true;

@@ -5,26 +5,18 @@ using UnityEngine.Timeline;
 
 namespace UnityEngine.Playables
 {
-    public enum PlayState
-    {
-        Paused = 0,
-        Playing = 1,
-    }
-
     /// <summary>
-    /// What the director does at the end of its timeline.
+    /// What the director does at the end of its timeline (the views hold it there).
     /// </summary>
     public enum DirectorWrapMode
     {
         Hold = 0,
-        Loop = 1,
-        None = 2,
     }
 
     /// <summary>
-    /// Plays a timeline asset on its GameObject: builds the graph (each track's clips), advances
-    /// `time` by Time.deltaTime each frame while playing and evaluates the graph.
-    /// Views set: playableAsset ("Assets/....playable"), playOnAwake, extrapolationMode (Hold, Loop, None),
+    /// Plays a timeline asset on its GameObject: builds the graph (each track's clips), evaluates it
+    /// each frame while playing and advances `time` by Time.deltaTime, holding at the end.
+    /// Views set: playableAsset ("Assets/....playable"), playOnAwake, extrapolationMode (Hold),
     /// bindings (the tracks' bound objects, in track order, e.g. "Cube:TweenPlayer"),
     /// exposedReferences ([{"name":..., "value":"Path:Type"}]).
     /// </summary>
@@ -47,58 +39,25 @@ namespace UnityEngine.Playables
         public List<ExposedValue> exposedReferences = new List<ExposedValue>();
 
         Graph _graph;
-        double _time;
-        bool _advance;
+        bool _playing;
 
-        public double time
-        {
-            get { return _time; }
-            set { _time = value; }
-        }
-
-        public double duration
-        {
-            get { return playableAsset != null ? playableAsset.duration : 0; }
-        }
-
-        public PlayState state { get; private set; }
+        public double time { get; set; }
 
         public PlayableGraph playableGraph
         {
             get { return new PlayableGraph { _graph = _graph }; }
         }
 
+        /// <summary>
+        /// Plays from the start when playOnAwake; the first evaluation is in the next Update.
+        /// </summary>
         void Awake()
         {
             if (playOnAwake)
             {
-                Play();
-            }
-        }
-
-        /// <summary>
-        /// Starts playing from the current time (the graph is built if there is none); the first
-        /// evaluation is in the next Update.
-        /// </summary>
-        public void Play()
-        {
-            if (_graph == null)
-            {
                 RebuildGraph();
+                _playing = true;
             }
-            state = PlayState.Playing;
-            _advance = false;
-        }
-
-        /// <summary>
-        /// Stops: playing clips pause, OnGraphStop, the graph is dropped and time goes back to 0.
-        /// </summary>
-        public void Stop()
-        {
-            _graph?.Stop();
-            _graph = null;
-            state = PlayState.Paused;
-            _time = 0;
         }
 
         /// <summary>
@@ -108,36 +67,16 @@ namespace UnityEngine.Playables
         {
             _graph?.Stop();
             _graph = new Graph { director = this };
-            if (playableAsset != null)
-            {
-                playableAsset.CreatePlayable(playableGraph, gameObject);
-            }
+            playableAsset.CreatePlayable(playableGraph, gameObject);
         }
 
         void Update()
         {
-            if (state != PlayState.Playing)
+            if (_playing)
             {
-                return;
-            }
-            if (_advance)
-            {
-                _time += Time.deltaTime;
-            }
-            _advance = true;
-            double end = duration;
-            if (_time >= end && extrapolationMode == DirectorWrapMode.Loop && end > 0)
-            {
-                _time %= end;
-            }
-            else if (_time >= end)
-            {
-                _time = end;
-            }
-            _graph.Evaluate(_time, Time.deltaTime);
-            if (_time >= end && extrapolationMode == DirectorWrapMode.None)
-            {
-                Stop();
+                time = Math.Min(time, playableAsset.duration);
+                _graph.Evaluate(time);
+                time += Time.deltaTime;
             }
         }
 
@@ -146,15 +85,12 @@ namespace UnityEngine.Playables
         /// </summary>
         public Object GetGenericBinding(Object key)
         {
-            int i = playableAsset is TimelineAsset timeline ? timeline.tracks.IndexOf(key as TrackAsset) : -1;
-            return i >= 0 && i < bindings.Count ? bindings[i] : null;
+            return bindings[((TimelineAsset)playableAsset).tracks.IndexOf((TrackAsset)key)];
         }
 
-        public Object GetReferenceValue(string id, out bool idValid)
+        public Object GetReferenceValue(string id)
         {
-            var found = exposedReferences.Find(e => e.name == id);
-            idValid = found != null;
-            return found?.value;
+            return exposedReferences.Find(e => e.name == id)?.value;
         }
     }
 }

@@ -13,6 +13,6 @@ namespace UnityEngine
         /// </summary>
         internal string state;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => state = stateName;
+        public void Play(string stateName) => state = stateName;
     }
 }

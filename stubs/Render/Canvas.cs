@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public Camera worldCamera;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         /// <summary>
         /// The top-most canvas among this one and its parents.
@@ -33,13 +32,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Alpha, interactable and blocksRaycasts for a UI subtree; blocksRaycasts false lets taps through
-    /// the subtree's graphics, interactable false stops its buttons.
+    /// Alpha and blocksRaycasts for a UI subtree; blocksRaycasts false lets taps through the subtree's graphics.
     /// </summary>
     public class CanvasGroup : Behaviour, ICanvasRaycastFilter
     {
         public float alpha = 1f;
-        public bool interactable = true;
         public bool blocksRaycasts = true;
 
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;

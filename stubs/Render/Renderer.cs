@@ -6,16 +6,8 @@ namespace UnityEngine
     /// </summary>
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material sharedMaterial;
-
-        public Material material
-        {
-            get => sharedMaterial;
-            set => sharedMaterial = value;
-        }
     }
 
     /// <summary>

@@ -6,20 +6,14 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult
-    {
-        Ok = 0,
-    }
-
     public static class Analytics
     {
         /// <summary>
         /// Prints the event with its data.
         /// </summary>
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Console.WriteLine("[Unity Analytics] event " + customEventName + " {" + string.Join(", ", eventData.Select(p => p.Key + ": " + p.Value)) + "}");
-            return AnalyticsResult.Ok;
         }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.Timeline
     [Flags]
     public enum ClipCaps
     {
-        None = 0,
         Looping = 1,
         Extrapolation = 2,
     }
@@ -50,7 +49,7 @@ namespace UnityEngine.Timeline
 
         /// <summary>
         /// Creates each clip's playable (CreatePlayable(graph, go, clip)) into the graph with the
-        /// track's binding from the director; returns the track's mixer.
+        /// track's binding from the director; the track's own playable is not used.
         /// </summary>
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go)
         {
@@ -59,12 +58,7 @@ namespace UnityEngine.Timeline
             {
                 graph._graph.Add(CreatePlayable(graph, go, clip), clip.start, clip.duration, binding);
             }
-            return CreateTrackMixer(graph, go, clips.Count);
-        }
-
-        public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
-        {
-            return new Playable(new PlayableNode());
+            return default;
         }
 
         /// <summary>
@@ -100,7 +94,7 @@ namespace UnityEngine.Timeline
             {
                 track.CreatePlayable(graph, go);
             }
-            return new Playable(new PlayableNode());
+            return default;
         }
 
         public override double duration
@@ -117,22 +111,16 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class)]
     public class TrackBindingTypeAttribute : Attribute
     {
-        public readonly Type type;
-
         public TrackBindingTypeAttribute(Type type)
         {
-            this.type = type;
         }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class TrackClipTypeAttribute : Attribute
     {
-        public readonly Type inspectedType;
-
         public TrackClipTypeAttribute(Type clipClass)
         {
-            inspectedType = clipClass;
         }
     }
 

@@ -17,11 +17,11 @@ namespace UnityEngine
             PointerUp(screenPoint);
         }
 
-        static RaycastResult RaycastTop(PointerEventData data)
+        static GameObject RaycastTop(PointerEventData data)
         {
             var hits = new List<RaycastResult>();
             EventSystem.current.RaycastAll(data, hits);
-            return hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0 ? hits[0].gameObject : null;
         }
 
         /// <summary>
@@ -30,12 +30,10 @@ namespace UnityEngine
         /// </summary>
         public static void PointerDown(Vector2 p)
         {
-            var data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, eligibleForClick = true, clickCount = 1 };
-            data.pointerCurrentRaycast = data.pointerPressRaycast = RaycastTop(data);
-            var hit = data.pointerCurrentRaycast.gameObject;
+            var data = new PointerEventData { position = p };
+            var hit = RaycastTop(data);
             var pressed = ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerDownHandler);
             data.pointerPress = pressed ? pressed : ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit);
-            data.rawPointerPress = hit;
             _press = data;
         }
 
@@ -52,16 +50,11 @@ namespace UnityEngine
                 return;
             }
             data.position = p;
-            data.pointerCurrentRaycast = RaycastTop(data);
             ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(data.pointerCurrentRaycast.gameObject);
-            if (data.pointerPress && data.pointerPress == clickHandler && data.eligibleForClick)
+            if (data.pointerPress && data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(RaycastTop(data)))
             {
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
             }
-            data.eligibleForClick = false;
-            data.pointerPress = null;
-            data.rawPointerPress = null;
         }
     }
 }

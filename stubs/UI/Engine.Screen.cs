@@ -35,28 +35,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The camera world sprites are seen through: the main camera, else the first enabled one.
-        /// </summary>
-        static Camera worldCamera
-        {
-            get
-            {
-                var main = Camera.main;
-                Visit((go, depth) =>
-                {
-                    var c = go.GetComponent<Camera>();
-                    if (!main && c && c.enabled)
-                    {
-                        main = c;
-                    }
-                });
-                return main;
-            }
-        }
-
-        /// <summary>
         /// The screen point of a UI object's rect centre (through its root canvas' camera), or else of a
-        /// world sprite's position (through the world camera); null for anything else.
+        /// world sprite's position (through the main camera); null for anything else.
         /// </summary>
         static Vector2? CenterOf(GameObject go)
         {
@@ -64,12 +44,12 @@ namespace UnityEngine
             if (rt && (go.GetComponent<Graphic>() || !go.GetComponent<SpriteRenderer>()))
             {
                 var canvas = go.GetComponentInParent<Canvas>();
-                var cam = canvas ? canvas.rootCanvas.worldCamera : worldCamera;
+                var cam = canvas ? canvas.rootCanvas.worldCamera : Camera.main;
                 return RectTransformUtility.WorldToScreenPoint(cam, rt.localToWorldMatrix.MultiplyPoint3x4(rt.rect.center));
             }
             if (go.GetComponent<SpriteRenderer>())
             {
-                return RectTransformUtility.WorldToScreenPoint(worldCamera, go.transform.position);
+                return RectTransformUtility.WorldToScreenPoint(Camera.main, go.transform.position);
             }
             return null;
         }
@@ -147,13 +127,9 @@ namespace UnityEngine
                             sb.Append(" fill=").Append(image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
                         }
                     }
-                    if (c is RawImage raw)
-                    {
-                        AppendName(sb, raw.texture);
-                    }
                     AppendColor(sb, g.color);
                 }
-                else if (c is SpriteRenderer r && r.enabled)
+                else if (c is SpriteRenderer r)
                 {
                     shows = true;
                     AppendName(sb, r.sprite);

@@ -23,7 +23,6 @@ namespace UnityEngine.UI
         readonly List<int> _indices = new List<int>();
 
         public int currentVertCount => _verts.Count;
-        public int currentIndexCount => _indices.Count;
 
         public void Clear()
         {
@@ -32,8 +31,6 @@ namespace UnityEngine.UI
         }
 
         public void AddVert(Vector3 position, Color32 color, Vector4 uv0) => _verts.Add(new UIVertex { position = position, color = color, uv0 = uv0 });
-
-        public void AddVert(UIVertex v) => _verts.Add(v);
 
         public void AddTriangle(int idx0, int idx1, int idx2) => _indices.AddRange(new[] { idx0, idx1, idx2 });
 
@@ -74,8 +71,6 @@ namespace UnityEngine.UI
         public Canvas canvas => GetComponentInParent<Canvas>();
 
         public virtual Texture mainTexture => null;
-
-        public virtual void SetAllDirty() => SetVerticesDirty();
 
         public virtual void SetVerticesDirty()
         {
@@ -145,12 +140,6 @@ namespace UnityEngine.UI
         protected override void OnEnable()
         {
             base.OnEnable();
-            SetAllDirty();
-        }
-
-        protected override void OnRectTransformDimensionsChange()
-        {
-            base.OnRectTransformDimensionsChange();
             SetVerticesDirty();
         }
     }

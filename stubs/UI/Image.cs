@@ -18,7 +18,7 @@ namespace UnityEngine.UI
             set
             {
                 _sprite = value;
-                SetAllDirty();
+                SetVerticesDirty();
             }
         }
 
@@ -31,8 +31,6 @@ namespace UnityEngine.UI
                 SetVerticesDirty();
             }
         }
-
-        public override Texture mainTexture => _sprite ? _sprite.texture : null;
     }
 
     /// <summary>
@@ -41,20 +39,7 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField]
-        Texture _texture;
-
-        [SerializeField]
         Rect _uvRect = new Rect(0f, 0f, 1f, 1f);
-
-        public Texture texture
-        {
-            get => _texture;
-            set
-            {
-                _texture = value;
-                SetAllDirty();
-            }
-        }
 
         public Rect uvRect
         {
@@ -65,8 +50,6 @@ namespace UnityEngine.UI
                 SetVerticesDirty();
             }
         }
-
-        public override Texture mainTexture => _texture;
     }
 
     /// <summary>

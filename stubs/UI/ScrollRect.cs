@@ -11,22 +11,12 @@ namespace UnityEngine.UI
     /// </summary>
     public class ScrollRect : UIBehaviour
     {
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
-        }
-
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
 
-        ScrollRectEvent _onValueChanged = new ScrollRectEvent();
-
-        public ScrollRectEvent onValueChanged
-        {
-            get => _onValueChanged;
-            set => _onValueChanged = value;
-        }
+        public UnityEvent<Vector2> onValueChanged { get; } = new UnityEvent<Vector2>();
 
         RectTransform viewRect => viewport ? viewport : (RectTransform)transform;
 
@@ -79,14 +69,6 @@ namespace UnityEngine.UI
             set => SetNormalizedPosition(value, 1);
         }
 
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set
-            {
-                SetNormalizedPosition(value.x, 0);
-                SetNormalizedPosition(value.y, 1);
-            }
-        }
+        public Vector2 normalizedPosition => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
     }
 }

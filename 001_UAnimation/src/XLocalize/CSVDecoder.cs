@@ -21,7 +21,7 @@ namespace XLocalize
 		/// <summary> The part read, 0 to 1. </summary>
 		public float progress
 		{
-			get { return _content.Length == 0 ? 1 : (float)_position / _content.Length; }
+			get { return (float)_position / _content.Length; }
 		}
 
 		/// <summary>

@@ -34,20 +34,12 @@ namespace XUI
 
         void Awake()
         {
-            UISceneManager.Add(this);
-        }
-
-        void OnDestroy()
-        {
-            UISceneManager.Remove(this);
+            UISceneManager.top = this;
         }
 
         void Start()
         {
-            if (!string.IsNullOrEmpty(_firstPage))
-            {
-                ToPageAsync(new PageTransactionOptions { toPageName = _firstPage });
-            }
+            ToPageAsync(new PageTransactionOptions { toPageName = _firstPage });
         }
 
         /// <summary>
@@ -194,17 +186,11 @@ namespace XUI
                 return;
             }
             _running = true;
-            try
+            while (_transactions.Count > 0)
             {
-                while (_transactions.Count > 0)
-                {
-                    _transactions.Dequeue()();
-                }
+                _transactions.Dequeue()();
             }
-            finally
-            {
-                _running = false;
-            }
+            _running = false;
         }
     }
 }

@@ -4,8 +4,6 @@ namespace XAds.Utils
 {
     public static class AndroidNativeUtil
     {
-        private static AndroidJavaObject _activity;
-
         /// <summary>
         /// UnityPlayer.currentActivity.
         /// </summary>
@@ -13,14 +11,10 @@ namespace XAds.Utils
         {
             get
             {
-                if (_activity == null)
+                using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                 {
-                    using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-                    {
-                        _activity = player.GetStatic<AndroidJavaObject>("currentActivity");
-                    }
+                    return player.GetStatic<AndroidJavaObject>("currentActivity");
                 }
-                return _activity;
             }
         }
 

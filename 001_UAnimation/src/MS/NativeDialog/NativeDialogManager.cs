@@ -30,18 +30,13 @@ namespace MS.NativeDialog
             public void onClick(AndroidJavaObject dialog, int which)
             {
                 // -1 is DialogInterface.BUTTON_POSITIVE
-                var action = which == -1 ? _options.onPositive : _options.onNegative;
-                action?.Invoke();
+                (which == -1 ? _options.onPositive : _options.onNegative)();
             }
         }
 
         public static void Display(DialogDisplayOptions options)
         {
-            AndroidJavaObject activity;
-            using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-            {
-                activity = player.GetStatic<AndroidJavaObject>("currentActivity");
-            }
+            var activity = XAds.Utils.AndroidNativeUtil.activity;
             activity.Call("runOnUiThread", new AndroidJavaRunnable(() =>
             {
                 var listener = new ClickListener(options);

@@ -45,7 +45,6 @@ namespace MS.Task
 			{
 				callback(value);
 			}
-			_callbacks.Clear();
 		}
 
 		void OnResolved(Action<object> callback)

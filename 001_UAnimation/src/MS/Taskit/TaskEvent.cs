@@ -43,7 +43,7 @@ namespace MS.Taskit
             List<UnityAction<TaskEvent>> handlers;
             if (_handlers.TryGetValue(type, out handlers))
             {
-                foreach (var handler in handlers.ToArray())
+                foreach (var handler in handlers)
                 {
                     handler(evt);
                 }

@@ -76,7 +76,7 @@ namespace MS.Taskit
         /// </summary>
         internal void Evaluate()
         {
-            foreach (var taskId in _listened.ToArray())
+            foreach (var taskId in _listened)
             {
                 if (GetTaskStatus(taskId) == TaskStatus.Listening && _triggers.TrueForAll(t => t.IsSatisfied(taskId)))
                 {

@@ -7,7 +7,7 @@ namespace MS.Taskit
     /// </summary>
     public abstract class TaskTrigger
     {
-        public TaskSystem system { get; internal set; }
+        internal TaskSystem system;
 
         public abstract bool IsSatisfied(int taskId);
     }
@@ -58,7 +58,7 @@ namespace MS.Taskit
         {
             if (active ? _activeStates.Add(stateId) : _activeStates.Remove(stateId))
             {
-                system?.Evaluate();
+                system.Evaluate();
             }
         }
 

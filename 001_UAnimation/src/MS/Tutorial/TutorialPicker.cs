@@ -32,10 +32,6 @@ namespace MS.Tutorial
         /// </summary>
         public void PickUp(GameObject go, bool leaveDummy)
         {
-            if (_picked.Exists(p => p.go == go))
-            {
-                return;
-            }
             var t = go.transform;
             var picked = new Picked { go = go, parent = t.parent, index = t.GetSiblingIndex() };
             if (leaveDummy)

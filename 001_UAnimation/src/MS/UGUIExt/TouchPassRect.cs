@@ -4,23 +4,22 @@ namespace MS.UGUIExt
 {
     /// <summary>
     /// A rect of size around this object's position (world units) that lets taps through a tutorial
-    /// mask. Without a size it takes its RectTransform's.
-    /// Views set: _size ([w,h]).
+    /// mask. Until size is set it takes its RectTransform's, if any.
+    /// Views set: nothing.
     /// </summary>
     public class TouchPassRect : MonoBehaviour
     {
-        [SerializeField] private Vector2 _size;
+        private Vector2 _size;
 
         public Vector2 size
         {
-            get { return _size; }
             set { _size = value; }
         }
 
         void Awake()
         {
             var rt = transform as RectTransform;
-            if (_size == Vector2.zero && rt)
+            if (rt)
             {
                 _size = rt.rect.size;
             }

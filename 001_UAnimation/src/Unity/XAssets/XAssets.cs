@@ -96,8 +96,7 @@ namespace Unity.XAssets
 				Directory.CreateDirectory(XAssets.bundlesPath);
 				var before = File.Exists(bundleFile) ? File.ReadAllText(bundleFile) : null;
 				var assets = Directory.GetFiles(Application.dataPath + "/" + _name, "*", SearchOption.AllDirectories)
-					.Where(f => !f.EndsWith(".meta"))
-					.Select(f => "Assets" + f.Substring(Application.dataPath.Length).Replace('\\', '/'))
+					.Select(f => "Assets" + f.Substring(Application.dataPath.Length))
 					.OrderBy(f => f, StringComparer.Ordinal).ToArray();
 				BuildPipeline.BuildAssetBundles(XAssets.bundlesPath, new[] { new AssetBundleBuild { assetBundleName = _name.ToLower(), assetNames = assets } });
 				_dirty = File.ReadAllText(bundleFile) != before || !XAssets.bundles.ContainsKey(_name);

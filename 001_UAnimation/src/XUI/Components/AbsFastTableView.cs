@@ -86,7 +86,6 @@ namespace XUI.Components
         /// </summary>
         public IList data
         {
-            get { return _data; }
             set
             {
                 _data = value;
@@ -96,7 +95,7 @@ namespace XUI.Components
 
         public int dataCount
         {
-            get { return _data == null ? 0 : _data.Count; }
+            get { return _data.Count; }
         }
 
         /// <summary>
@@ -107,9 +106,12 @@ namespace XUI.Components
             get { return _layoutParams.paddingBottom; }
         }
 
+        /// <summary>
+        /// The ScrollRect itself (no view gives it a separate viewport).
+        /// </summary>
         private RectTransform viewport
         {
-            get { return _scrollRect.viewport ? _scrollRect.viewport : (RectTransform)_scrollRect.transform; }
+            get { return (RectTransform)_scrollRect.transform; }
         }
 
         private bool horizontal
@@ -125,15 +127,7 @@ namespace XUI.Components
 
         void LateUpdate()
         {
-            if (!Application.isPlaying)
-            {
-                _layoutParams = JudgeLayoutParams();
-                OnLayoutForEditor();
-            }
-            else
-            {
-                Refresh();
-            }
+            Refresh();
         }
 
         /// <summary>
@@ -323,7 +317,7 @@ namespace XUI.Components
         protected abstract void OnLayoutVisibleItems(Dictionary<int, GameObject> visibleItems);
 
         /// <summary>
-        /// Lays out the content's children in edit mode.
+        /// Lays out the content's children in edit mode (never here: the stand-in always plays).
         /// </summary>
         protected abstract void OnLayoutForEditor();
 
