@@ -45,11 +45,17 @@ static class Jobs
         return string.Join(",", Enumerable.Range(from, to - from + 1).Select(i => "\"" + i + "\":1"));
     }
 
+    /// <summary>The shipped answer's steps of set A's level, as the game encodes them.</summary>
+    public static string Answer(int level)
+    {
+        var json = JsonDocument.Parse(File.ReadAllText(Path.Combine(UnityEngine.Engine.assetsRoot, "Game/Configs/sokoban_answer.json")));
+        return json.RootElement.GetProperty("A").GetProperty(level.ToString())[0].GetString();
+    }
+
     /// <summary>The taps on set A's level tiles (PageGame lays them 100 apart, unscaled) that play its answer, decoded by the game's LevelAnswers.</summary>
     public static string Solve(int level)
     {
-        var json = JsonDocument.Parse(File.ReadAllText(Path.Combine(UnityEngine.Engine.assetsRoot, "Game/Configs/sokoban_answer.json")));
-        var steps = LevelAnswers.DecodeSteps(json.RootElement.GetProperty("A").GetProperty(level.ToString())[0].GetString());
+        var steps = LevelAnswers.DecodeSteps(Answer(level));
         var rows = File.ReadAllLines(Path.Combine(UnityEngine.Engine.assetsRoot, "Game/Configs/Levels/A/" + level + ".txt")).Where(l => l.Length > 0).ToArray();
         int w = rows.Max(r => r.Length), h = rows.Length;
         return string.Join(";", steps.Select(s => "tap " + (590 - w * 50 + 100 * (s.gridIndex % w)) + " " + (1110 + h * 50 - 100 * (s.gridIndex / w))));

@@ -32,22 +32,24 @@ public class GameJobsPlay
         var folder = Jobs.Seed("\"LevelProgressInChapter_0\":11,\"reward_0_0\":1,\"reward_0_1\":1", Jobs.Stars(0, 10));
         var solve = Jobs.Solve(11);
         var n = solve.Split(';').Length;
-        var o = Jobs.Run("click buttonStart;tap 290 150;tap 900 920;" + solve + ";wait 3;screen;click mask;screen;click buttonReset;screen;" + solve + ";screen;click buttonNext;screen;tap 590 340;screen", folder);
+        var o = Jobs.Run("click buttonStart;tap 290 150;tap 900 920;" + solve + ";wait 3;screen;click mask;screen;click buttonReset;click buttonRevert;screen;" + solve + ";screen;click buttonNext;screen;tap 590 340;screen", folder);
         var end = o[n + 5];
         Jobs.Has(end, "title \"Level Complete\"", "MilestoneChest(Clone) UI/Chest/chest_open.png @(940,1060)");
         Assert.Equal(3, end.Split("PageEnd")[1].Split("starProgress")[0].Split("star_on").Length - 1);
         Assert.Equal(4, end.Split("PageChest")[1].Split("touchToContinue")[0].Split("(Clone)").Length - 1);
         Assert.DoesNotContain("PageChest", o[n + 7]);
         Assert.Contains("buttonNext UI/Common/btn_next.png", o[n + 7]);
-        Assert.DoesNotContain("PageEnd", o[n + 9]);
-        Assert.Contains("stepText \"0 steps\"", o[n + 9]);
-        Assert.Contains("buttonNext UI/Common/btn_next.png", o[2 * n + 10]);
-        Assert.DoesNotContain("PageChest", o[2 * n + 10]);
-        Assert.Contains("PlayUnlockAnimation", o[2 * n + 11]);
-        Assert.DoesNotContain("PageGame", o[2 * n + 12]);
-        Jobs.Has(o[2 * n + 12], "text \"C2\"", "StickerNew(Clone)");
-        Assert.Contains("title \"Chapter 2\"", o[2 * n + 14]);
+        Assert.DoesNotContain("PageEnd", o[n + 10]);
+        Assert.Contains("stepText \"0 steps\"", o[n + 10]);
+        Assert.Contains("buttonNext UI/Common/btn_next.png", o[2 * n + 11]);
+        Assert.DoesNotContain("PageChest", o[2 * n + 11]);
+        Assert.Contains("PlayUnlockAnimation", o[2 * n + 12]);
+        Assert.DoesNotContain("PageGame", o[2 * n + 13]);
+        Jobs.Has(o[2 * n + 13], "text \"C2\"", "StickerNew(Clone)");
+        Assert.Contains("title \"Chapter 2\"", o[2 * n + 15]);
         Jobs.Has(Play.Prefs(folder), "\"reward_0_2\": 1", "\"ChapterProgress\": 1");
+        Assert.DoesNotContain("Exception", string.Concat(o));
+        Assert.Contains("{\"step\":\"" + Jobs.Answer(11) + "\",\"score\":36,", File.ReadAllText(Path.Combine(folder, "A-11")));
     }
 
     [Fact]

@@ -424,7 +424,7 @@ public class PageGame : MonoBehaviour, IUIVisibleHandler,
         {
             toPageName = "PageEnd", userData = new PageEnd.EnterData
             {
-                onClickNext = () => { ToNextLevel(); }, onClickReset = () => { LoadStage(_levelIdentifier); },
+                onClickNext = () => { ToNextLevel(); }, onClickReset = () => { ToGamePlay(_levelIdentifier); OnStateUpdate("GamePlaying"); },
                 oldStar = oldStar,
                 star = star,
                 levelIdentifier = _levelIdentifier
