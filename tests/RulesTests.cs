@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +50,7 @@ public class RulesTests
         var dir = InProcess.Fresh();
         ClearAppDataCaches();
         InProcess.LoadGameData();
-        ID a0 = new ID("A", 0), a1 = new ID("A", 1), a20 = new ID("A", 20);
+        ID a0 = new ID("A", 0), a1 = new ID("A", 1), a149 = new ID("A", 149);
         Assert.Equal(0, AppData.CalculateStar(a0));
         Assert.True(AppData.UpdateScoreIfBest(a0, 4));
         Assert.Equal(1, AppData.CalculateStar(a0));
@@ -59,8 +60,8 @@ public class RulesTests
         Assert.Equal(3, AppData.CalculateStar(a0));
         AppData.UpdateScoreIfBest(a1, 7);
         Assert.Equal(2, AppData.CalculateStar(a1));
-        AppData.UpdateScoreIfBest(a20, 50);
-        Assert.Equal(3, AppData.CalculateStar(a20));
+        AppData.UpdateScoreIfBest(a149, 50);
+        Assert.Equal(3, AppData.CalculateStar(a149));
         var total = AppData.CalculateTotalStar(0);
         Assert.Equal((5, 36), (total.star, total.totalStar));
         Assert.True(File.Exists(Path.Combine(dir, "SetStore_A")));
@@ -156,7 +157,7 @@ public class RulesTests
         Assert.Equal(new[] { from }, ids);
     }
 
-    /// <summary>Recorded steps survive the replay file and decode as the answers do; a mismatched file is refused.</summary>
+    /// <summary>Recorded steps survive the replay file and decode as the answers do; a mismatched file is refused; every level that AppConfig names ships with an answer that passes it.</summary>
     [Fact]
     public void Replay_EncodingAgainstDecodeSteps()
     {
@@ -185,6 +186,55 @@ public class RulesTests
         var answer = LevelAnswers.GetAnswer(new ID("A", 0));
         Assert.Equal((3, 3), (answer.stepCount, answer.score));
         Assert.Equal((LevelAnswers.StepType.Move, 11), (answer.GetStep(2).stepType, answer.GetStep(2).gridIndex));
-        Assert.Null(LevelAnswers.GetAnswer(new ID("S", 0)));
+        Assert.Null(LevelAnswers.GetAnswer(new ID("S", 15)));
+        Environment.SetEnvironmentVariable("XASSETS_MODE", "Editor");
+        try
+        {
+            for (var chapter = 0; chapter < AppConfig.totalChapterCount; chapter++)
+            {
+                for (var level = 0; level < AppConfig.GetChapterLevelCount(chapter); level++)
+                {
+                    AssertAnswerPasses(AppConfig.GetLevelIdentifier(chapter, level));
+                }
+            }
+        }
+        finally { Environment.SetEnvironmentVariable("XASSETS_MODE", null); }
+    }
+
+    /// <summary>Plays the shipped answer on the level's map: walks by the shortest path, pushes a box one tile away from the man; every box ends on a goal in exactly the answer's score.</summary>
+    static void AssertAnswerPasses(ID id)
+    {
+        var map = LevelParser.LoadLevel(id);
+        var answer = LevelAnswers.GetAnswer(id);
+        Assert.True(answer != null, "no answer for " + id);
+        var stage = new StageMap(map);
+        var astar = AStar.Create(stage);
+        var path = new List<int>();
+        var steps = 0;
+        for (var s = answer.ReadStep(); s != null; s = answer.ReadStep())
+        {
+            Vector2Int man = map.manPosition, to = new Vector2Int(s.Value.gridIndex % map.GetWidth(), s.Value.gridIndex / map.GetWidth());
+            if (s.Value.stepType == LevelAnswers.StepType.Walk)
+            {
+                Assert.True(astar.FindPath(stage.PositionToID(man), stage.PositionToID(to), path), "no path in " + id);
+                steps += path.Count - 1;
+            }
+            else
+            {
+                var beyond = to + to - man;
+                Assert.True(map.IsBoxAt(to.x, to.y) && Mathf.Abs(to.x - man.x) + Mathf.Abs(to.y - man.y) == 1 && !map.IsWallAt(beyond.x, beyond.y) && !map.IsBoxAt(beyond.x, beyond.y), "bad push in " + id);
+                map.UpdateBoxPosition(to.x, to.y, beyond.x, beyond.y);
+                steps++;
+            }
+            map.UpdateManPosition(to.x, to.y);
+        }
+        Assert.Equal(answer.score, steps);
+        for (var y = 0; y < map.GetHeight(); y++)
+        {
+            for (var x = 0; x < map.GetWidth(); x++)
+            {
+                Assert.True(!map.IsBoxAt(x, y) || map.IsDest(x, y), "a box off its goal in " + id);
+            }
+        }
     }
 }
