@@ -209,7 +209,7 @@ public class RulesLibraryTests
         Assert.True(waited);
     }
 
-    /// <summary>XUI keeps a page stack: reuse, focus on the top only, removal anywhere, back and back-until re-entering the page below, queued transitions.</summary>
+    /// <summary>XUI keeps a page stack: reuse, focus on the top only, removal anywhere, back and back-until re-entering the page below, every page shown again announced, queued transitions.</summary>
     [Fact]
     public void XUI_StackAndFocus()
     {
@@ -228,6 +228,7 @@ public class RulesLibraryTests
         }
         InProcess.Set(scene, "_pagePrefabs", prefabs);
         root.SetActive(true);
+        scene.onPageTransition += e => PageProbe.log.Add(e.toPage + " " + e.moment);
         Action<string> to = n => scene.ToPageAsync(new PageTransactionOptions { toPageName = n, userData = n.ToLower() });
         to("P1");
         to("P2");
@@ -243,9 +244,12 @@ public class RulesLibraryTests
         Assert.Equal(3, root.transform.childCount);
         scene.BackAsync();
         scene.BackUntilAsync("P1");
-        Assert.Equal(string.Join(",", "P1 pre p1,P1 shown,P1 focus,P1 post", "P2 pre p2,P2 shown,P1 blur,P2 focus,P2 post",
-            "P1 pre p1,P2 blur,P1 focus,P1 post", "P2 hidden", "P3 pre p3,P3 shown,P1 blur,P3 focus,P3 post",
-            "P2 pre p2,P2 shown,P3 blur,P2 focus,P2 post", "P2 blur,P3 focus,P2 hidden,P3 post", "P3 blur,P1 focus,P3 hidden,P1 post"), string.Join(",", PageProbe.log));
+        to("P2");
+        scene.RemovePageAsync("P2");
+        Assert.Equal(string.Join(",", "P1 pre p1,P1 BeforeShow,P1 shown,P1 focus,P1 post", "P2 pre p2,P2 BeforeShow,P2 shown,P1 blur,P2 focus,P2 post",
+            "P1 pre p1,P1 BeforeShow,P2 blur,P1 focus,P1 post", "P2 hidden", "P3 pre p3,P3 BeforeShow,P3 shown,P1 blur,P3 focus,P3 post",
+            "P2 pre p2,P2 BeforeShow,P2 shown,P3 blur,P2 focus,P2 post", "P3 BeforeShow,P2 blur,P3 focus,P2 hidden,P3 post", "P1 BeforeShow,P3 blur,P1 focus,P3 hidden,P1 post",
+            "P2 pre p2,P2 BeforeShow,P2 shown,P1 blur,P2 focus,P2 post", "P1 BeforeShow,P2 blur,P1 focus,P2 hidden"), string.Join(",", PageProbe.log));
     }
 
     /// <summary>Tasks activate once their prerequisites end and their states hold; closes pass down the close tree; ended tasks never activate.</summary>

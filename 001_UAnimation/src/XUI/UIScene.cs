@@ -86,7 +86,8 @@ namespace XUI
         }
 
         /// <summary>
-        /// Takes the page out wherever it stands in the stack.
+        /// Takes the page out wherever it stands in the stack; a page uncovered by it is shown again
+        /// (onPageTransition, BeforeShow) without being entered again.
         /// </summary>
         public void RemovePageAsync(string pageName)
         {
@@ -101,7 +102,7 @@ namespace XUI
         }
 
         /// <summary>
-        /// Takes the top page out; the page under it is entered again.
+        /// Takes the top page out; the page under it is shown (onPageTransition, BeforeShow) and entered again.
         /// </summary>
         public void BackAsync()
         {
@@ -113,7 +114,7 @@ namespace XUI
         }
 
         /// <summary>
-        /// Takes out the pages above the named one, which is entered again.
+        /// Takes out the pages above the named one, which is shown (onPageTransition, BeforeShow) and entered again.
         /// </summary>
         public void BackUntilAsync(string pageName)
         {
@@ -136,9 +137,14 @@ namespace XUI
 
         private void TakeOut(params GameObject[] pages)
         {
+            var top = _stack[_stack.Count - 1];
             foreach (var page in pages)
             {
                 _stack.Remove(page);
+            }
+            if (_stack.Count > 0 && _stack[_stack.Count - 1] != top)
+            {
+                onPageTransition?.Invoke(new SceneTransactionEventArgs { moment = PageTransactionMoment.BeforeShow, toPage = _stack[_stack.Count - 1].name });
             }
             UpdateFocus();
             foreach (var page in pages)
