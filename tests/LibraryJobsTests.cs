@@ -45,8 +45,14 @@ public static class InProcess
     /// <summary>Loads levels, orders and answers in XAssets' Editor mode, as the boot does there.</summary>
     public static void LoadGameData()
     {
+        InEditorMode(() => { LevelOrders.Load(); LevelAnswers.Load(); });
+    }
+
+    /// <summary>Runs the action with XAssets reading straight from Assets/.</summary>
+    public static void InEditorMode(Action action)
+    {
         Environment.SetEnvironmentVariable("XASSETS_MODE", "Editor");
-        try { LevelOrders.Load(); LevelAnswers.Load(); }
+        try { action(); }
         finally { Environment.SetEnvironmentVariable("XASSETS_MODE", null); }
     }
 }

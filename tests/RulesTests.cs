@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -187,8 +186,7 @@ public class RulesTests
         Assert.Equal((3, 3), (answer.stepCount, answer.score));
         Assert.Equal((LevelAnswers.StepType.Move, 11), (answer.GetStep(2).stepType, answer.GetStep(2).gridIndex));
         Assert.Null(LevelAnswers.GetAnswer(new ID("S", 15)));
-        Environment.SetEnvironmentVariable("XASSETS_MODE", "Editor");
-        try
+        InProcess.InEditorMode(() =>
         {
             for (var chapter = 0; chapter < AppConfig.totalChapterCount; chapter++)
             {
@@ -197,8 +195,7 @@ public class RulesTests
                     AssertAnswerPasses(AppConfig.GetLevelIdentifier(chapter, level));
                 }
             }
-        }
-        finally { Environment.SetEnvironmentVariable("XASSETS_MODE", null); }
+        });
     }
 
     /// <summary>Plays the shipped answer on the level's map: walks by the shortest path, pushes a box one tile away from the man; every box ends on a goal in exactly the answer's score.</summary>
