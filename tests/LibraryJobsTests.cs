@@ -180,7 +180,7 @@ public class LibraryJobsTests
         Assert.Contains("buttonInLayout @(870,1760)", s[1]);
     }
 
-    /// <summary>Job 29: GDT adapters load, show and hide a banner and play a reward video through the SDK; dummies answer at once.</summary>
+    /// <summary>Job 29: GDT adapters load, show (once, when asked twice) and hide a banner and play a reward video through the SDK; dummies answer at once.</summary>
     [Fact]
     public void Job29_GDTAdapters()
     {
@@ -191,12 +191,14 @@ public class LibraryJobsTests
         {
             banner.Load("Banner", err => loaded = err);
             banner.Show("Banner");
+            banner.Show("Banner");
             banner.Hide("Banner");
         });
         Assert.Null(loaded);
         Assert.Contains("banner " + GDTSetting.GetBannerPosId("Banner") + ": loadAD", output);
         Assert.Contains("setTranslationY 1752", output);
         Assert.True(output.IndexOf("addView") < output.IndexOf("removeView"));
+        Assert.Single(Regex.Matches(output, "addView"));
         var video = new GDTRewardVideoAdapter();
         Assert.False(video.IsReady("WatchAnswer"));
         video.Load("WatchAnswer", err => loaded = err ?? "ok");

@@ -97,7 +97,7 @@ namespace XAds.GDT
 
 
         public const bool isPluginEnable =
-#if XADS_MEDIATION && UNITY_ANDROID || UNITY_IOS
+#if XADS_MEDIATION && (UNITY_ANDROID || UNITY_IOS)
         true;
 #else
         false;

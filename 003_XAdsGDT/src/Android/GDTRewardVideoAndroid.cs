@@ -9,6 +9,7 @@ namespace XAds.GDT.Android
     {
         private AndroidJavaObject _rewardVideo;
         private bool _loaded;
+        private bool _loading;
         private UnityAction<string> _loadCompleteAction;
         private RewardVideoShowOptions _showOptions;
 
@@ -19,6 +20,7 @@ namespace XAds.GDT.Android
             {
                 Debug.LogFormat("GDT reward video loaded");
                 _loaded = true;
+                _loading = false;
                 if(_loadCompleteAction != null)
                 {
                     var onComplete = _loadCompleteAction;
@@ -29,6 +31,10 @@ namespace XAds.GDT.Android
             listener.eventError += (code, err) =>
             {
                 Debug.LogFormat("GDT Reward video error, code = {0} ,reason = {1}", code, err);
+                // An error while a load is pending is the load's, such as the reload started by
+                // a show; the video being shown still closes with its reward.
+                var loadError = _loading;
+                _loading = false;
                 if(_loadCompleteAction != null)
                 {
                     var onComplete = _loadCompleteAction;
@@ -36,7 +42,7 @@ namespace XAds.GDT.Android
                     onComplete(err);
                 }
 
-                if(_showOptions != null)
+                if(_showOptions != null && !loadError)
                 {
                     var options = _showOptions;
                     _showOptions = null;
@@ -88,6 +94,7 @@ namespace XAds.GDT.Android
 
             Debug.Log("[GDT] Load rewardVideo");
             _loadCompleteAction = completeAction;
+            _loading = true;
             _rewardVideo.Call("loadAD");
         }
 

@@ -129,8 +129,11 @@ namespace XAds.GDT.Android
                 return;
             }
 
-            var adView = CreateBannerIfNeed();
-            adView.Call("setRefresh", intervalSeconds);
+            RunUiThread(() =>
+            {
+                var adView = CreateBannerIfNeed();
+                adView.Call("setRefresh", intervalSeconds);
+            });
         }
 
         private static void RunUiThread(UnityAction action)
@@ -192,8 +195,11 @@ namespace XAds.GDT.Android
                     Debug.LogError("[GDT] call load first");
                     return;
                 }
+                if(!_isVisible)
+                {
+                    AndroidNativeUtil.rootView.Call("addView", _banner);
+                }
                 _isVisible = true;
-                AndroidNativeUtil.rootView.Call("addView", _banner);
                 if(_onCalculatePosition != null)
                 {
                     _onCalculatePosition();
