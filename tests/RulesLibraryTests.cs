@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using CynoVik.Action;
 using MS.CommonUtils;
@@ -286,7 +287,7 @@ public class RulesLibraryTests
         Assert.Equal(new[] { 1, 3, 2 }, active);
     }
 
-    /// <summary>An AdvancedEventRegister runs its persisted calls before its runtime listeners, and skips them when a persisted call fails.</summary>
+    /// <summary>An AdvancedEventRegister runs its persisted calls before its runtime listeners, and skips them when a persisted call fails; arguments keep their values through serialization.</summary>
     [Fact]
     public void CynoVik_AdvancedEventRegister()
     {
@@ -308,6 +309,15 @@ public class RulesLibraryTests
         InProcess.Set(call, "_paramsRaw", null);
         Assert.ThrowsAny<Exception>(() => register.Invoke());
         Assert.Single(seen);
+        var number = new FuncParamPersistent { type = typeof(float), value = 1.2345678f };
+        var reference = new FuncParamPersistent { type = typeof(UnityEngine.Object), value = target };
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { number.OnBeforeSerialize(); reference.OnBeforeSerialize(); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        number.OnAfterDeserialize();
+        reference.OnAfterDeserialize();
+        Assert.Equal((1.2345678f, target), (number.value, reference.value));
     }
 
     /// <summary>GDT ids: test ids in test mode; otherwise the platform's ids by placement, none for unknown ones, which the banner adapter reports.</summary>

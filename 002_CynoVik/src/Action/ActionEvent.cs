@@ -18,7 +18,7 @@ namespace CynoVik.Action
         protected string _actionID;
 
         [SerializeField]
-        protected List<ActionEvent> _events;
+        protected List<ActionEvent> _events = new List<ActionEvent>();
 
         public string actionID
         {

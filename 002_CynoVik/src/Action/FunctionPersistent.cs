@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -107,12 +108,11 @@ namespace CynoVik.Action
 
             if (t.IsPrimitive)
             {
-                // Primitives are rebuilt through their static Parse(string); for example, "42"
-                // with Int32 gives 42, and unparsable text gives the default, 0.
-                MethodInfo method = t.GetMethod("Parse", BindingFlags.Static | BindingFlags.Public, null, new Type[] { typeof(string) }, null);
+                // Primitives are parsed from culture-invariant text; for example, "42" with Int32
+                // gives 42, and unparsable text gives the default, 0.
                 try
                 {
-                    object val = method.Invoke(null, new object[] { _json });
+                    object val = Convert.ChangeType(_json, t, CultureInfo.InvariantCulture);
                     value = val;
                 }
                 catch (Exception)
@@ -127,7 +127,7 @@ namespace CynoVik.Action
                     // Strings are stored raw, without JSON quoting.
                     value = _json;
                 }
-                else if (t.IsSubclassOf(typeof(UnityEngine.Object)))
+                else if (typeof(UnityEngine.Object).IsAssignableFrom(t))
                 {
                     value = _refValue;
                 }
@@ -150,15 +150,16 @@ namespace CynoVik.Action
 
             if (t.IsPrimitive)
             {
-                // A null primitive is replaced by its default so ToString works; for example,
-                // false is written as "False", which bool.Parse reads back.
+                // A null primitive is replaced by its default so it can be written; for example,
+                // false is written as "False", which is read back. Floating-point values are
+                // written in round-trip form, all of them culture-invariant.
                 if (value == null)
                 {
                     value = TypeInternalUtil.GetDefaultValue(t);
                 }
-                _json = value.ToString();
+                _json = value is float || value is double ? ((IFormattable)value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
             }
-            else if (t.IsSubclassOf(typeof(UnityEngine.Object)))
+            else if (typeof(UnityEngine.Object).IsAssignableFrom(t))
             {
                 // References go to _refValue; _json is left as it was.
                 _refValue = (UnityEngine.Object)value;
