@@ -58,11 +58,6 @@ namespace UAnimation {
         }
     }
 
-    [CreateAssetMenu(menuName = "TweenData")]
-    public class TweenDataObject : ScriptableObject {
-        public TweenSerialized tweenData = new TweenSerialized();
-    }
-
     [System.Serializable]
     public class TweenSerialized {
         [SerializeField]
