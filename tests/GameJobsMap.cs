@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Seeds a save folder, runs the Player and splits its output by command ([0] boot, [i] the i-th command).</summary>
@@ -114,6 +117,36 @@ public class GameJobsMap
         Assert.Contains("showAD", o[14]);
         Assert.Contains("text \"C3\"", o[15]);
         Assert.Contains("\"ChapterProgress\": 2", Play.Prefs(folder));
+    }
+
+    /// <summary>Jobs 4 and 6 once the main scene is loaded again: a locked chapter or level opens one dialog, from the pages now shown.</summary>
+    [Fact]
+    public void Job04_06_LockedClicksAfterSceneReload()
+    {
+        InProcess.Fresh();
+        InProcess.LoadGameData();
+        PlayerPrefs.SetString("tu_completed", "[3,5]");
+        TutorialController.Initialize();
+        var errors = new List<string>();
+        Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) errors.Add(c); };
+        InProcess.InEditorMode(() =>
+        {
+            foreach (var taps in new[] { new[] { 290, 150, 420, 1400 }, new[] { 590, 340 }, new[] { 290, 150, 420, 1400 } })
+            {
+                SceneManager.LoadScene("MainScene", LoadSceneMode.Single);
+                Engine.RunSeconds(1);
+                Engine.Tap(Engine.ScreenCenterOf(Engine.FindActive("buttonStart")).Value);
+                for (int i = 0; i < taps.Length; i += 2)
+                {
+                    Engine.RunSeconds(1);
+                    Engine.Tap(new Vector2(taps[i], taps[i + 1]));
+                }
+                Engine.RunSeconds(1);
+                Assert.Single(Engine.DescribeScreen().Split("DialogConsumeTool").Skip(1));
+            }
+        });
+        Assert.Empty(errors);
+        Engine.Reset();
     }
 
     [Fact]

@@ -80,7 +80,7 @@ public class RulesLibraryTests
         return go.transform.localPosition.x;
     }
 
-    /// <summary>Tween modes past the end, delay, ease, completion, removal, and the Bezier paths.</summary>
+    /// <summary>Tween modes past the end, delay, ease, completion, removal, a matrix applied once per start, and the Bezier paths.</summary>
     [Fact]
     public void Tween_ModesDelayEaseAndPaths()
     {
@@ -114,6 +114,16 @@ public class RulesLibraryTests
         Engine.RunFrames(5);
         go.SetActive(false);
         Assert.Equal((20f, 2), (go.transform.localPosition.x, completed));
+        var matrix = Matrix4x4.TRS(new Vector3(5, 0, 0), Quaternion.identity, new Vector3(2, 2, 2));
+        var objects = new[] { new GameObject("a"), new GameObject("b"), new GameObject("c", typeof(RectTransform)) };
+        var tweens = new[] { Tween.Make(objects[0]).Move(Vector3.right).ScaleTo(Vector3.one, new Vector3(2, 2, 2)), Tween.Make(objects[1]).MoveTo(Vector3.zero, new Vector3(10, 0, 0)), Tween.Make(objects[2]).AnchorTo(new Vector2(10, 0)) };
+        foreach (var t in tweens) { t.matrix = matrix; t.enableMatrix = true; t.Mode(TweenMode.Clamp).Go(); }
+        Engine.RunFrames(1);
+        Assert.Equal(2.07f, objects[0].transform.localScale.x, 0.05);
+        Engine.RunFrames(40);
+        foreach (var t in tweens) t.Go();
+        Engine.RunFrames(40);
+        Assert.Equal((4f, 4f, 25f, 25f), (objects[0].transform.localPosition.x, objects[0].transform.localScale.x, objects[1].transform.localPosition.x, ((RectTransform)objects[2].transform).anchoredPosition.x));
         var path = new BezierList(new List<Bezier> { new Bezier(Vector3.zero, new Vector3(0, 8, 0), new Vector3(8, 0, 0), new Vector3(8, 8, 0)), new Bezier(new Vector3(8, 0, 0), new Vector3(8, -8, 0), new Vector3(16, 0, 0), new Vector3(16, -8, 0)) });
         Assert.Equal(new Vector3(4, 6, 0), path.Eval(0.25f));
         Assert.Equal(new Vector3(12, -6, 0), path.Eval(0.75f));

@@ -45,7 +45,8 @@ public class ChapterBackground : MonoBehaviour {
 		// After the first loop, height holds the total of one full cycle.
 		int initialIndex = Mathf.FloorToInt(offsetY / height) * _backgrounds.Length;
 
-		offsetY -= initialIndex * height;
+		offsetY -= initialIndex / _backgrounds.Length * height;
+		height = 0;
 
 		for (int i = 0; i < _backgrounds.Length; i++) {
 			var rt = _backgrounds[i].transform as RectTransform;

@@ -47,7 +47,7 @@ public class ChestView : MonoBehaviour
         var button = _chestImg.GetComponent<Button>();
         button.onClick.AddListener(() =>
         {
-            if (_status == Status.Lock)
+            if (_status != Status.CanOpen)
             {
                 return;
             }
@@ -167,6 +167,12 @@ public class ChestView : MonoBehaviour
 
     public void ScaleChest(float scale, bool withAnimation = true)
     {
+        if (!withAnimation)
+        {
+            Tween.RemoveAllAnimations(_chestNode);
+            _chestNode.transform.localScale = Vector3.one * scale;
+            return;
+        }
         Tween.Make(_chestNode, true)
             .ScaleTo(Vector3.one * scale)
             .Ease(Tween.EaseFunc.EaseOutBack)

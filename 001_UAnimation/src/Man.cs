@@ -45,8 +45,8 @@ public class Man : MonoBehaviour
         _targetIndex = 0;
         transform.localPosition = positionList[0];
         _running = true;
-        NextPosition();
         ResManager.soundPlayer.Play("run.mp3", SOUND_CHANNEL);
+        NextPosition();
     }
 
     public void Idle()

@@ -22,6 +22,7 @@ public class PageChapter : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
     static private int                   _firstUnlockChapterIndex = -1;
     static private HashSet<int>          _dirtyChapters = new HashSet<int>();
     private        bool                  _isMenuDisplayed        = false;
+    private        UnityAction<ChapterEntry> _onClickLockedChapter;
     #region  Ui Init
 
     void Start()
@@ -37,7 +38,7 @@ public class PageChapter : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
             });
         });
 
-        ChapterEntry.onClickLockedChapter += (entry) => {
+        ChapterEntry.onClickLockedChapter += _onClickLockedChapter = (entry) => {
             if (entry.chapterIndex == AppData.chapterProgress + 1) {
                 DialogConsumeTool.EnterData data = DialogConsumeTool.GetUnlockChapterEnterData();
                 data.onConfirmAction += () => {
@@ -57,6 +58,11 @@ public class PageChapter : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
                                        {
                                            GameUtil.DisplayExitDialog();
                                        });
+    }
+
+    void OnDestroy()
+    {
+        ChapterEntry.onClickLockedChapter -= _onClickLockedChapter;
     }
 
     void CalculateChapterBackgroundViewport(bool generateEntries = true)

@@ -392,6 +392,7 @@ public class PageGame : MonoBehaviour, IUIVisibleHandler,
             else
             {
                 ToDefaultStatus(nextLevel);
+                OnLevelEnter(nextLevel);
             }
         }
     }

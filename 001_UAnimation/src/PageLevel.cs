@@ -37,13 +37,15 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
     [SerializeField]
     private ChapterProgressBar _chapterProgressBar;
 
+    private UnityEngine.Events.UnityAction<LevelEntry> _onClickLocked;
+
     private void Start()
     {
         backButton.onClick.AddListener(delegate
         {
             this.GetScene().BackAsync();
         });
-        LevelEntry.onClickLocked += delegate(LevelEntry entry)
+        LevelEntry.onClickLocked += _onClickLocked = delegate(LevelEntry entry)
         {
             int levelProgress = AppData.GetLevelProgress(_chapterIndex);
             if (entry.chapterIndex == _chapterIndex && entry.levelInChapter == levelProgress + 1)
@@ -63,6 +65,11 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
                 });
             }
         };
+    }
+
+    private void OnDestroy()
+    {
+        LevelEntry.onClickLocked -= _onClickLocked;
     }
 
     public LevelEntry GetEntry(int levelIndex)

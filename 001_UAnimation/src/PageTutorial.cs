@@ -58,7 +58,7 @@ public class PageTutorial : MonoBehaviour, IPagePostEnterHandler
     {
         _tutorialView.onMaskClick.AddListener(() =>
         {
-            if(_data.tapToHide)
+            if(_data == null || _data.tapToHide)
             {
                 HideSelf();
             }

@@ -84,7 +84,7 @@ public class ReplayUI : MonoBehaviour
 		_isFirstPlay = true;
 		_playButton.Reset();
 		Vector2 center = stage.center;
-		_playButton.transform.position = ConvertWorldPositionToLocal(center);
+		_playButton.transform.localPosition = ConvertWorldPositionToLocal(center);
 		_playButton.transform.localScale = Vector3.zero;
 		Tween.Make(_playButton.gameObject).ScaleTo(Vector3.one).Duration(0.5f)
 			.Ease(Tween.EaseFunc.EaseOutBack)

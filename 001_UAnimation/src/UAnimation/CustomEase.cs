@@ -28,6 +28,7 @@ namespace UAnimation
 				else
 				{
 					Debug.LogErrorFormat("Can not find a curve named: {0} at path:{1} ", name, name);
+					return Tween.EaseFunc.EaseLinear;
 				}
 			}
 

@@ -7,6 +7,8 @@ namespace UAnimation
 	/// </summary>
 	public class MoveTo : IAction
 	{
+		private Vector3 _from;
+		private Vector3 _to;
 		private Vector3 _fromPos;
 		private Vector3 _toPos;
 		private Transform _toObject;
@@ -15,14 +17,14 @@ namespace UAnimation
 
 		public MoveTo From(Vector3 fromPos)
 		{
-			_fromPos = fromPos;
+			_from = fromPos;
 			_fromCurrent = false;
 			return this;
 		}
 
 		public MoveTo To(Vector3 targetPos)
 		{
-			_toPos = targetPos;
+			_to = targetPos;
 			return this;
 		}
 
@@ -33,7 +35,7 @@ namespace UAnimation
 		public MoveTo ToX(float x)
 		{
 			var pos = tween.transform.localPosition;
-			_toPos = new Vector3(x, pos.y, pos.z);
+			_to = new Vector3(x, pos.y, pos.z);
 			return this;
 		}
 
@@ -47,7 +49,7 @@ namespace UAnimation
 		public MoveTo ToY(float y)
 		{
 			var pos = tween.transform.localPosition;
-			_toPos = new Vector3(pos.x, y, pos.z);
+			_to = new Vector3(pos.x, y, pos.z);
 			return this;
 		}
 
@@ -84,9 +86,10 @@ namespace UAnimation
 			}
 			else
 			{
+				_toPos = _to;
 				if (tween.enableMatrix)
 				{
-					_toPos = tween.matrix.MultiplyPoint3x4(_toPos);
+					_toPos = tween.matrix.MultiplyPoint3x4(_to);
 				}
 			}
 		}
@@ -112,7 +115,11 @@ namespace UAnimation
 			}
 			else if (tween.enableMatrix)
 			{
-				_fromPos = tween.matrix.MultiplyPoint3x4(_fromPos);
+				_fromPos = tween.matrix.MultiplyPoint3x4(_from);
+			}
+			else
+			{
+				_fromPos = _from;
 			}
 		}
 

@@ -4,20 +4,22 @@ namespace UAnimation
 {
 	public class ScaleTo : IAction
 	{
+		private Vector3 _fromScale;
+		private Vector3 _toScale;
 		private Vector3 _startScale;
 		private Vector3 _targetScale;
 		private bool _fromCurrent = true;
 
 		public ScaleTo From(Vector3 fromScale)
 		{
-			_startScale = fromScale;
+			_fromScale = fromScale;
 			_fromCurrent = false;
 			return this;
 		}
 
 		public ScaleTo To(Vector3 target)
 		{
-			_targetScale = target;
+			_toScale = target;
 			return this;
 		}
 
@@ -31,12 +33,17 @@ namespace UAnimation
 			}
 			else if (tween.enableMatrix)
 			{
-				_startScale = tween.matrix.MultiplyPoint3x4(_startScale);
+				_startScale = tween.matrix.MultiplyVector(_fromScale);
+			}
+			else
+			{
+				_startScale = _fromScale;
 			}
 
+			_targetScale = _toScale;
 			if (tween.enableMatrix)
 			{
-				_targetScale = tween.matrix.MultiplyVector(_targetScale);
+				_targetScale = tween.matrix.MultiplyVector(_toScale);
 			}
 		}
 

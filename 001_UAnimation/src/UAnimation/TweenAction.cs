@@ -79,12 +79,13 @@ namespace UAnimation {
         }
 
         internal override void Go() {
+            var delta = _delta;
             if (tween.enableMatrix) {
-                _delta = tween.matrix.MultiplyVector(_delta);
+                delta = tween.matrix.MultiplyVector(_delta);
             }
 
             _fromPos = tween.transform.localPosition;
-            _toPos = tween.transform.localPosition + _delta;
+            _toPos = tween.transform.localPosition + delta;
         }
 
         internal override void Update(float t) {
@@ -319,17 +320,19 @@ namespace UAnimation {
 
     public class AnchorTo : IAction {
         bool _fromCurrent = true;
+        Vector2 _from;
+        Vector2 _to;
         Vector2 _fromPos;
         Vector2 _toPos;
 
         public AnchorTo From(Vector2 fromPos) {
-            _fromPos = fromPos;
+            _from = fromPos;
             _fromCurrent = false;
             return this;
         }
 
         public AnchorTo To(Vector2 targetPos) {
-            _toPos = targetPos;
+            _to = targetPos;
             return this;
         }
 
@@ -339,8 +342,9 @@ namespace UAnimation {
                 return;
             }
 
+            _fromPos = _from;
             if (tween.enableMatrix) {
-                _fromPos = tween.matrix.MultiplyPoint3x4(_fromPos);
+                _fromPos = tween.matrix.MultiplyPoint3x4(_from);
             }
         }
 
@@ -348,8 +352,9 @@ namespace UAnimation {
 
             CalculateFromPosition();
 
+            _toPos = _to;
             if (tween.enableMatrix) {
-                _toPos = tween.matrix.MultiplyPoint3x4(_toPos);
+                _toPos = tween.matrix.MultiplyPoint3x4(_to);
             }
         }
 

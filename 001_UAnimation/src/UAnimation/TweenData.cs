@@ -30,8 +30,8 @@ namespace UAnimation {
 
                     string[] names = funcLongName.Split(new char[] { '/' });
 
-                    var method = System.Linq.Enumerable.First(
-                        System.Linq.Enumerable.Where(assemblys, arg => arg.GetName().Name == names[0])).GetType(names[1]).GetMethod(names[2],
+                    var method = names.Length < 3 ? null : System.Linq.Enumerable.FirstOrDefault(
+                        System.Linq.Enumerable.Where(assemblys, arg => arg.GetName().Name == names[0]))?.GetType(names[1])?.GetMethod(names[2],
                         BindingFlags.Static | BindingFlags.Public
                         );
 

@@ -57,9 +57,9 @@ namespace UAnimation
 			if (_positions.Count == 0)
 				return Vector3.zero;
 
-			// A single point makes no segment, so its stored position is returned unchanged.
+			// A single point makes no segment, so its position alone is mapped to world space.
 			if (beziers.Count == 0)
-				return _positions[0].position;
+				return transform.localToWorldMatrix.MultiplyPoint3x4(_positions[0].position);
 
 			var pos = beziers.Eval(t);
 			// Segments are kept in local space and mapped to world space here.

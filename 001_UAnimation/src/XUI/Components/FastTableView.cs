@@ -106,6 +106,7 @@ namespace XUI.Components
 
             int lineCount = Mathf.CeilToInt(dataCount * 1.0f / _itemCountPerLine);
 
+            RecalculateLineHeightIfDirty();
             var overrideLines = _tempList;
             overrideLines.Clear();
             overrideLines.AddRange(_overrideLineHeight.Keys);
@@ -404,6 +405,7 @@ namespace XUI.Components
 
         protected override float CalculateContentProgress(int index)
         {
+            RecalculateLineHeightIfDirty();
             var currentOverrideLines = _overrideLineHeight.Keys;
             var layoutParams = this._layoutParams;
             var itemSize = layoutParams.itemSize;
