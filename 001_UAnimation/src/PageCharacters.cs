@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 using XUI;
-using XEffects;
 
 public class PageCharacters : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
 {

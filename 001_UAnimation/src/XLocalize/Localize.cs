@@ -4,8 +4,6 @@ using MS.ULog;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using UnityEngine.UI;
-using TMPro;
 
 namespace XLocalize
 {
