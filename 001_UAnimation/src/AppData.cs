@@ -192,7 +192,7 @@ public class AppData {
     private static Dictionary<string, CharacterDataStore> _characterStores = new Dictionary<string, CharacterDataStore>();
 
     public static string currentCharacterName {
-        get { return PlayerPrefs.GetString("current_character", "Man"); }
+        get { return PlayerPrefs.GetString("current_character", AppConfig.DefaultCharacterName); }
         set {
             Debug.Log("Equip Character:" + value);
             PlayerPrefs.SetString("current_character", value);

@@ -52,7 +52,7 @@ public class DialogConsumeTool : MonoBehaviour, IPagePostEnterHandler {
                 _data.onConfirmAction?.Invoke();
             }
             else if (_actionType == ActionType.ActionWithAD) {
-                XAdMediation.ShowRewardVideo("WatchAnswer", new XAds.Mediation.RewardVideoAdapter.RewardVideoShowOption() {
+                XAdMediation.ShowRewardVideo(ADController.Placement_Watch_Answer, new XAds.Mediation.RewardVideoAdapter.RewardVideoShowOption() {
                     onComplete = (res) => {
                         if (res == RewardVideoAdapter.RewardVideoShowResult.Completed) {
                             _data.onConfirmAction?.Invoke();
@@ -90,7 +90,7 @@ public class DialogConsumeTool : MonoBehaviour, IPagePostEnterHandler {
 
             _actionType = ActionType.ActionWithTool;
         } else if (toolCount == 0){
-            if (XAdMediation.IsRewardVideoReady("WatchAnswer")) {
+            if (XAdMediation.IsRewardVideoReady(ADController.Placement_Watch_Answer)) {
                 content.text = _data.contentWithAD;
 
                 buttonIconVisible = true;
@@ -129,7 +129,7 @@ public class DialogConsumeTool : MonoBehaviour, IPagePostEnterHandler {
     
 
     public static void ShowGetAnswerDialog(UIScene scene, UnityAction onConfirmAction) {
-        var toolName = "StarCoin";
+        var toolName = ToolConfigs.ToolStarCoin;
         var data = new EnterData() {
             toolName = toolName,
             contentWithTool = Localize.GetValue("watch_answer_content"),
@@ -145,10 +145,10 @@ public class DialogConsumeTool : MonoBehaviour, IPagePostEnterHandler {
 
     public static EnterData GetUnlockChapterEnterData() {
         var data = new EnterData();
-        data.toolName = "KeyGold";
+        data.toolName = ToolConfigs.ToolKeyGold;
         data.contentWithTool = Localize.GetValue("unlock_chapter_with_tool");
         data.contentWithAD = Localize.GetValue("unlock_chapter_with_ad");
-        data.contentNotEnoughTool = Localize.GetValueFormat("no_enough_tool", ToolConfigs.FindToolConfig("KeyGold").localizedName);
+        data.contentNotEnoughTool = Localize.GetValueFormat("no_enough_tool", ToolConfigs.FindToolConfig(ToolConfigs.ToolKeyGold).localizedName);
         data.positiveLabel = Localize.GetValue("unlock");
         data.title = Localize.GetValue("unlock");
         return data;
@@ -156,10 +156,10 @@ public class DialogConsumeTool : MonoBehaviour, IPagePostEnterHandler {
     
     public static EnterData GetUnlockLevelEnterData() {
         var data = new EnterData();
-        data.toolName = "KeySliver";
+        data.toolName = ToolConfigs.ToolKeySliver;
         data.contentWithTool = Localize.GetValue("unlock_level_with_tool");
         data.contentWithAD = Localize.GetValue("unlock_level_with_ad");
-        data.contentNotEnoughTool = Localize.GetValueFormat("no_enough_tool", ToolConfigs.FindToolConfig("KeySliver").localizedName);
+        data.contentNotEnoughTool = Localize.GetValueFormat("no_enough_tool", ToolConfigs.FindToolConfig(ToolConfigs.ToolKeySliver).localizedName);
         data.positiveLabel = Localize.GetValue("unlock");
         data.title = Localize.GetValue("unlock");
         return data;

@@ -72,7 +72,7 @@ public class DialogTip : MonoBehaviour {
 		get {
 			// Unity's null check treats a destroyed instance as missing, so it is recreated.
 			if (!_instance) {
-                var go = XAssets.Load<GameObject>("Assets/Game/Arts/Prefabs/DialogTip.prefab");
+                var go = XAssets.Load<GameObject>(ResManager.PrefabRoot + "/DialogTip.prefab");
 				_instance = GameObject.Instantiate(go).GetComponent<DialogTip>();
 				_instance.transform.SetParent(UISceneManager.top.canvas.transform, false);
 			}

@@ -9,7 +9,7 @@ using XUI;
 
 public class PageTutorial : MonoBehaviour, IPagePostEnterHandler
 {
-    private static ComponentAssetsPool<TouchPassRect> _passRectsPool = new ComponentAssetsPool<TouchPassRect>("Assets/Game/Arts/Prefabs/PassRect.prefab");
+    private static ComponentAssetsPool<TouchPassRect> _passRectsPool = new ComponentAssetsPool<TouchPassRect>(ResManager.PrefabRoot + "/PassRect.prefab");
 
     public enum GuideRolePosition
     {

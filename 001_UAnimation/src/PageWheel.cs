@@ -80,7 +80,7 @@ public class PageWheel : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 		}
 		OnSpinBegin();
 		ResManager.soundPlayer.Play("spin.mp3");
-		int idx = UnityEngine.Random.Range(0, 8);
+		int idx = UnityEngine.Random.Range(0, COUNT);
 		WheelConfigs.WheelItem cfg = _configs[idx];
 		float num = 45f;
 		float targetAngle = 36000f + num * 1.5f - (float)idx * num;
@@ -123,7 +123,7 @@ public class PageWheel : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 
 	public void OnPagePostEnter(PageTranscationContext ctx)
 	{
-		List<WheelConfigs.WheelItem> list2 = (_configs = WheelConfigs.GenerateWheelItems(8));
+		List<WheelConfigs.WheelItem> list2 = (_configs = WheelConfigs.GenerateWheelItems(COUNT));
 		float num = 45f;
 		float num2 = 274f;
 		for (int i = 0; i < list2.Count; i++)
@@ -139,7 +139,7 @@ public class PageWheel : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 				spinItem = _items[i];
 			}
 			float num3 = num / 2f + num * (float)i;
-			float f = (float)Math.PI / 180f * num3;
+			float f = Mathf.Deg2Rad * num3;
 			float x = Mathf.Cos(f) * num2;
 			float y = Mathf.Sin(f) * num2;
 			spinItem.transform.localPosition = new Vector3(x, y, 0f);
