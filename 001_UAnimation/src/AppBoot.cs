@@ -138,10 +138,10 @@ public class AppBoot : MonoBehaviour
                 Analytics.CustomEvent(eventName, dict);
 
                 // umeng
-                var dict0 = new Dictionary<string, string>();
-                dict0.Add("condition", condition);
-                dict0.Add("stackTrace", stackTrace);
-                Umeng.Analytics.Event(eventName, dict0);
+                var umengDict = new Dictionary<string, string>();
+                umengDict.Add("condition", condition);
+                umengDict.Add("stackTrace", stackTrace);
+                Umeng.Analytics.Event(eventName, umengDict);
             }
         };
 

@@ -196,7 +196,7 @@ public class AppConfig
         return _setConfigs[index].name;
     }
 
-    public static int GetLeveCount(string levelSet)
+    public static int GetLevelCount(string levelSet)
     {
         int index = IndexOfSet(levelSet);
         if (index < 0)
@@ -253,7 +253,7 @@ public class AppConfig
     {
         var set             = identifier.levelSet;
         var levelIndex      = identifier.levelIndex;
-        var levelCount      = GetLeveCount(set);
+        var levelCount      = GetLevelCount(set);
         if (levelIndex < (levelCount - 1))
         {
             next =  new LevelIdentifier(set, levelIndex + 1);

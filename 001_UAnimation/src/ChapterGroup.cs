@@ -109,7 +109,7 @@ public class ChapterGroup : MonoBehaviour {
 
 				// GetPosition returns a world position, and both the entry and its path are placed
 				// by it.
-				var localPosition = GetPosition(i);
+				var position = GetPosition(i);
 				(entry.transform as RectTransform).position = GetPosition(i);
 				entry.Set(chapterIndex, chapterIndex <= currentChapterProgress);
 
@@ -123,7 +123,7 @@ public class ChapterGroup : MonoBehaviour {
 
 					int levelCount = AppConfig.GetChapterLevelCount(chapterIndex);
 					path.transform.SetParent(_pathNode, false);
-					path.Setup(levelCount, passedLevelCount, localPosition, GetPosition(i + 1));
+					path.Setup(levelCount, passedLevelCount, position, GetPosition(i + 1));
 					_paths.Add(path);
 				}
 			}

@@ -80,8 +80,8 @@ public class CharacterShopItem : MonoBehaviour
         _characterNode.GetComponent<Image>().color = config.color;
         UpdateActionButtonStatus();
 
-        var pueCount = AppData.GetCharacterPuzzleCount(characterName);
-        _requireCount.text = pueCount + "/" + config.requestPuzzleCount;
+        var puzzleCount = AppData.GetCharacterPuzzleCount(characterName);
+        _requireCount.text = puzzleCount + "/" + config.requestPuzzleCount;
         _puzzle.color = config.color;
         _requireCount.color = RequireNumberBlue;
     }

@@ -132,22 +132,22 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
             AppData.lastPlayChapterIndex = enterConfig.chapterIndex;
         }
         AppConfig.ChapterConfig chapterConfig = AppConfig.GetChapterConfig(_chapterIndex);
-        int num = 0;
+        int levelIndexInChapter = 0;
         int levelProgress = AppData.GetLevelProgress(_chapterIndex);
         _sliverKey.gameObject.SetActive(value: false);
         for (int i = chapterConfig.fromLevelIndex; i <= chapterConfig.toLevelIndex; i++)
         {
-            RefreshEntry(num);
-            num++;
+            RefreshEntry(levelIndexInChapter);
+            levelIndexInChapter++;
         }
-        for (int j = num; j < _entires.Count; j++)
+        for (int j = levelIndexInChapter; j < _entires.Count; j++)
         {
             _entires[j].gameObject.SetActive(value: false);
         }
         _title.text = XLocalize.Localize.GetValueFormat("chapter_title", _chapterIndex + 1);
-        StarCountInfo starCountInfo2 = AppData.CalculateTotalStar(_chapterIndex);
-        _starCount.text = starCountInfo2.star + "/" + starCountInfo2.totalStar;
-        _starFill.fillAmount = (float)starCountInfo2.star * 1f / (float)starCountInfo2.totalStar;
+        StarCountInfo starCountInfo = AppData.CalculateTotalStar(_chapterIndex);
+        _starCount.text = starCountInfo.star + "/" + starCountInfo.totalStar;
+        _starFill.fillAmount = starCountInfo.star * 1f / starCountInfo.totalStar;
         _chapterProgressBar.Show(_chapterIndex);
         TutorialController.SetStateActive("PageLevel", active: true);
     }

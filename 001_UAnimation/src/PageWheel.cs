@@ -82,8 +82,8 @@ public class PageWheel : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 		ResManager.soundPlayer.Play("spin.mp3");
 		int idx = UnityEngine.Random.Range(0, COUNT);
 		WheelConfigs.WheelItem cfg = _configs[idx];
-		float num = 45f;
-		float targetAngle = 36000f + num * 1.5f - (float)idx * num;
+		float sectorAngle = 45f;
+		float targetAngle = 36000f + sectorAngle * 1.5f - idx * sectorAngle;
 		Tween.Make(_wheel.gameObject).ValueTo(0f, targetAngle, delegate(float value)
 		{
 			_wheel.transform.localEulerAngles = new Vector3(0f, 0f, value);
@@ -123,10 +123,10 @@ public class PageWheel : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 
 	public void OnPagePostEnter(PageTranscationContext ctx)
 	{
-		List<WheelConfigs.WheelItem> list2 = (_configs = WheelConfigs.GenerateWheelItems(COUNT));
-		float num = 45f;
-		float num2 = 274f;
-		for (int i = 0; i < list2.Count; i++)
+		_configs = WheelConfigs.GenerateWheelItems(COUNT);
+		float sectorAngle = 45f;
+		float radius = 274f;
+		for (int i = 0; i < _configs.Count; i++)
 		{
 			SpinItem spinItem = null;
 			if (i >= _items.Count)
@@ -138,13 +138,13 @@ public class PageWheel : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 			{
 				spinItem = _items[i];
 			}
-			float num3 = num / 2f + num * (float)i;
-			float f = Mathf.Deg2Rad * num3;
-			float x = Mathf.Cos(f) * num2;
-			float y = Mathf.Sin(f) * num2;
+			float angle = sectorAngle / 2f + sectorAngle * i;
+			float f = Mathf.Deg2Rad * angle;
+			float x = Mathf.Cos(f) * radius;
+			float y = Mathf.Sin(f) * radius;
 			spinItem.transform.localPosition = new Vector3(x, y, 0f);
-			spinItem.transform.localEulerAngles = new Vector3(0f, 0f, num3 - 90f);
-			spinItem.SetConfig(list2[i]);
+			spinItem.transform.localEulerAngles = new Vector3(0f, 0f, angle - 90f);
+			spinItem.SetConfig(_configs[i]);
 		}
 		ResetWheel();
 		UpdateSpinUI();

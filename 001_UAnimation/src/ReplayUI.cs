@@ -99,15 +99,15 @@ public class ReplayUI : MonoBehaviour
 	private Vector2Int TileIndexFromInt(int gridIndex)
 	{
 		MapData mapData = _stage.mapData;
-		int num = Mathf.FloorToInt(gridIndex / mapData.GetWidth());
-		return new Vector2Int(gridIndex % mapData.GetWidth(), num);
+		int y = Mathf.FloorToInt(gridIndex / mapData.GetWidth());
+		return new Vector2Int(gridIndex % mapData.GetWidth(), y);
 	}
 
 	private void MovePlayButtonToCorner()
 	{
-		Vector2 vector = ConvertWorldPositionToLocal(_stage.rightBottom);
-		vector += new Vector2(-100f, 100f);
-		Tween.Make(_playButton.gameObject).Duration(0.5f).MoveTo(vector)
+		Vector2 cornerPosition = ConvertWorldPositionToLocal(_stage.rightBottom);
+		cornerPosition += new Vector2(-100f, 100f);
+		Tween.Make(_playButton.gameObject).Duration(0.5f).MoveTo(cornerPosition)
 			.ScaleTo(new Vector3(0.3f, 0.3f, 1f))
 			.Go();
 	}

@@ -148,7 +148,7 @@ public class StageTouch : MonoBehaviour, IPointerDownHandler,
         }
 
         var position = tileIndex.Value;
-        var manPosition = _stage.astarMap.PositionToID(_stage.mapData.manPosition);
+        var manPositionID = _stage.astarMap.PositionToID(_stage.mapData.manPosition);
         {
             var targetPositionID = _stage.astarMap.PositionToID(position);
 
@@ -166,8 +166,8 @@ public class StageTouch : MonoBehaviour, IPointerDownHandler,
                 });
                 if (move)
                 {
-                    var intTarget = _stage.astarMap.PositionToID(target);
-                    _revertSystem.MoveBox(targetPositionID, intTarget, manPosition);
+                    var boxToPositionID = _stage.astarMap.PositionToID(target);
+                    _revertSystem.MoveBox(targetPositionID, boxToPositionID, manPositionID);
 
 
                     // Record Step
@@ -181,12 +181,12 @@ public class StageTouch : MonoBehaviour, IPointerDownHandler,
                 if (walkResult.success)
                 {
                     // Recordstep 
-                    var int_position = _stage.astarMap.PositionToID(position);
+                    var toPositionID = _stage.astarMap.PositionToID(position);
 
-                    _revertSystem.Walk(manPosition, int_position, walkResult.stepCount);
+                    _revertSystem.Walk(manPositionID, toPositionID, walkResult.stepCount);
 
 
-                    _recorder.AddStep(LevelAnswers.StepType.Walk, int_position);
+                    _recorder.AddStep(LevelAnswers.StepType.Walk, toPositionID);
                 }
             }
         }

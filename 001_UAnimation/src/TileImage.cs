@@ -109,13 +109,13 @@ public class TileImage : MaskableGraphic
         }
         else
         {
-            var UIt = (RectTransform)transform;
-            var lb = UIt.pivot;
+            var rectTrans = (RectTransform)transform;
+            var pivot = rectTrans.pivot;
 
-            var rect = UIt.rect;
-            var vec2 = rect.size;
+            var rect = rectTrans.rect;
+            var size = rect.size;
 
-            var leftbottom = -vec2 * lb;
+            var leftbottom = -size * pivot;
 
             vh.AddUIVertexQuad(new[]{
                 new UIVertex()
@@ -126,19 +126,19 @@ public class TileImage : MaskableGraphic
                 },
                 new UIVertex()
                 {
-                    position = leftbottom + Vector2.right * vec2.x,
+                    position = leftbottom + Vector2.right * size.x,
                     uv0 = Vector2.zero,
                     color = color
                 },
                 new UIVertex()
                 {
-                    position = leftbottom + vec2,
+                    position = leftbottom + size,
                     uv0 = Vector2.zero,
                     color = color
                 },
                 new UIVertex()
                 {
-                    position = leftbottom + Vector2.up * vec2.y,
+                    position = leftbottom + Vector2.up * size.y,
                     uv0 = Vector2.zero,
                     color = color
                 }

@@ -43,9 +43,9 @@ namespace CynoVik
         /// Only the member name is stored, and lookups compare names, so renaming an enum member
         /// orphans its saved entry.
         /// </summary>
-        public EnumableUnityEventEntry(Enum enumType)
+        public EnumableUnityEventEntry(Enum enumValue)
         {
-            _enumName = enumType.ToString();
+            _enumName = enumValue.ToString();
         }
 
         public string enumName
@@ -173,17 +173,17 @@ namespace CynoVik
         /// <returns></returns>
         public EnumableUnityEventEntry EnsureEntry(T eventType)
         {
-            var jsUnityEvent = GetEntry(eventType);
+            var entry = GetEntry(eventType);
 
-            if (jsUnityEvent == null)
+            if (entry == null)
             {
                 // The constraint admits any IConvertible struct, such as int, but only an enum T
                 // yields an Enum here.
-                jsUnityEvent = new EnumableUnityEventEntry((Enum)Convert.ChangeType(eventType, typeof(Enum)));
-                _entrys.Add(jsUnityEvent);
+                entry = new EnumableUnityEventEntry((Enum)Convert.ChangeType(eventType, typeof(Enum)));
+                _entrys.Add(entry);
             }
 
-            return jsUnityEvent;
+            return entry;
         }
 
         public void InvokeEvent(T type)

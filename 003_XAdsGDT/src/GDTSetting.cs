@@ -73,11 +73,11 @@ namespace XAds.GDT
         {
             get
             {
-                foreach(var settting in _platforms)
+                foreach(var setting in _platforms)
                 {
-                    if(settting.platform == platform)
+                    if(setting.platform == platform)
                     {
-                        return settting;
+                        return setting;
                     }
                 }
 

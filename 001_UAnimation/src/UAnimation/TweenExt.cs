@@ -43,20 +43,20 @@ namespace UAnimation {
         }
 
         public static Tween RotateTo(this Tween tween, Vector3 rotation) {
-            var ration = tween.GetAction<RotateTo>();
-            ration.To(rotation);
+            var rotateTo = tween.GetAction<RotateTo>();
+            rotateTo.To(rotation);
             return tween;
         }
 
         public static Tween RotateTo(this Tween tween, Vector3 from, Vector3 to) {
-            var ration = tween.GetAction<RotateTo>();
-            ration.From(from).To(to);
+            var rotateTo = tween.GetAction<RotateTo>();
+            rotateTo.From(from).To(to);
             return tween;
         }
 
         public static Tween RotateBy(this Tween tween, Vector3 delta) {
-            var ration = tween.GetAction<RotateBy>();
-            ration.Delta(delta);
+            var rotateBy = tween.GetAction<RotateBy>();
+            rotateBy.Delta(delta);
             return tween;
         }
 
@@ -115,9 +115,9 @@ namespace UAnimation {
         }
 
         public static Tween ImageFill(this Tween tween, float from, float to) {
-            var iamge = tween.GetAction<ImageFill>();
-            iamge.From(from);
-            iamge.To(to);
+            var imageFill = tween.GetAction<ImageFill>();
+            imageFill.From(from);
+            imageFill.To(to);
             return tween;
         }
 

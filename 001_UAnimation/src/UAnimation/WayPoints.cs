@@ -29,7 +29,7 @@ namespace UAnimation
 			{
 				if (_bezierList == null)
 				{
-					List<Bezier> points = new List<Bezier>();
+					List<Bezier> segments = new List<Bezier>();
 
 					if (_positions.Count > 0)
 					{
@@ -41,11 +41,11 @@ namespace UAnimation
 							// A segment leaves p1 along its right tangent and enters p2 along its
 							// left tangent.
 							Bezier b = new Bezier(p1.position, p1.rightTargent, p2.position, p2.leftTargent);
-							points.Add(b);
+							segments.Add(b);
 						}
 					}
 
-					_bezierList = new BezierList(points);
+					_bezierList = new BezierList(segments);
 				}
 
 				return _bezierList;

@@ -49,13 +49,13 @@ namespace CynoVik.Action
         /// </summary>
         public ActionEvent EnsureEvent(ActionEventType type)
         {
-            var acitonEvent = GetEvent(type);
-            if (acitonEvent == null)
+            var actionEvent = GetEvent(type);
+            if (actionEvent == null)
             {
-                acitonEvent = new ActionEvent(type);
-                _events.Add(acitonEvent);
+                actionEvent = new ActionEvent(type);
+                _events.Add(actionEvent);
             }
-            return acitonEvent;
+            return actionEvent;
         }
     }
 

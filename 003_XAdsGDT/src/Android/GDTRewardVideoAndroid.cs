@@ -74,14 +74,14 @@ namespace XAds.GDT.Android
                 }
             };
 
-            bool serverSideVerificationOptions = false;
+            bool volumeOn = false;
             Debug.LogFormat("[GDT] CreateRewardVideo appId = {0},posId = {1}", appId, posId);
             _rewardVideo = new AndroidJavaObject("com.qq.e.ads.rewardvideo.RewardVideoAD",
                AndroidNativeUtil.activity,
                appId,
                posId,
                listener,
-               serverSideVerificationOptions);
+               volumeOn);
         }
 
         public void Load(UnityAction<string> completeAction)
