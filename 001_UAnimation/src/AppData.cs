@@ -51,8 +51,7 @@ public class AppData {
     /// <param name="chapterIndex"></param>
     /// <returns></returns>
     public static int GetLevelProgress(int chapterIndex) {
-        var progress = PlayerPrefs.GetInt(KEY_OF_LEVEL_PROGRESS + "_" + chapterIndex, 0);
-        return progress;
+        return PlayerPrefs.GetInt(KEY_OF_LEVEL_PROGRESS + "_" + chapterIndex, 0);
     }
     /// <summary>
     /// 设置章节通关进度
@@ -378,8 +377,7 @@ public class AppData {
                 return DateTime.MinValue;
             long binaryVal;
             if (long.TryParse(val, out binaryVal)) {
-                var t = DateTime.FromBinary(binaryVal);
-                return t;
+                return DateTime.FromBinary(binaryVal);
             }
             return DateTime.MinValue;
         }

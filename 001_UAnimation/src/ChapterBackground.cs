@@ -101,7 +101,6 @@ public class ChapterBackground : MonoBehaviour {
 		var height = Mathf.Max(localPosition.y, 2000);
 
 		var rt = transform as RectTransform;
-		var currentWidth = rt.rect.width;
 		var currentPos = rt.anchoredPosition;
 		rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
 		// keep vertical position set by SetSizeWithCurrentAnchors which for pixel offset purpose. 

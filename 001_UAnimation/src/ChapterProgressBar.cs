@@ -81,8 +81,7 @@ public class ChapterProgressBar : MonoBehaviour
 
         _chapterIndex = chapterIndex;
         // 加载内容
-        var starInfo = AppData.CalculateTotalStar(chapterIndex);
-        _starInfo = starInfo;
+        _starInfo = AppData.CalculateTotalStar(chapterIndex);
 
         var chapterConfig = AppConfig.GetChapterConfig(chapterIndex);
         var totalLevels = chapterConfig.toLevelIndex - chapterConfig.fromLevelIndex + 1;

@@ -94,7 +94,7 @@ public class ChestView : MonoBehaviour
             }
             if (rewardTr != null)
             {
-                rewardTr.position = base.transform.position;
+                rewardTr.position = transform.position;
                 rewardTr.localScale = Vector3.zero;
 
                 var pos = CalculateRewardPosition(count, rewards.Count);
@@ -151,7 +151,7 @@ public class ChestView : MonoBehaviour
 
     public void Hide()
     {
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
 
         ReleaseAll();
     }

@@ -25,8 +25,7 @@ public class MapData
         //第一行的长度就是关卡的宽
         int width = lines[0].Length;
         //关卡的高就是行数
-        int height = 0;
-        height = lines.Length;
+        int height = lines.Length;
 
         _width = width;
         _height = height;

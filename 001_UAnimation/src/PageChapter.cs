@@ -128,7 +128,7 @@ public class PageChapter : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
             MS.CommonUtils.AppInputRegister.UnregisterKeyEvent(KeyCode.Escape, MS.CommonUtils.KeyboardEventType.KeyDown, OnKeybackDown);
         }
 
-        if (_isMenuDisplayed & focused) {
+        if (_isMenuDisplayed && focused) {
             TutorialController.SetStateActive("PageChapter", true);
         } else {
             TutorialController.SetStateActive("PageChapter", false);

@@ -258,8 +258,7 @@ public class PageGame : MonoBehaviour, IUIVisibleHandler,
         {
             ToDefaultStatus(config.levelIdentifier);
 
-            var newIdentifier = config.levelIdentifier;
-            OnLevelEnter(newIdentifier);
+            OnLevelEnter(config.levelIdentifier);
         }
     }
 

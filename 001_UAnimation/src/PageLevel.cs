@@ -82,7 +82,7 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
     {
         if (!visible)
         {
-            TutorialController.SetStateActive("PageLevel", active: false);
+            TutorialController.SetStateActive("PageLevel", false);
         }
     }
 
@@ -105,13 +105,13 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
             levelEntry.transform.SetParent(_layout, worldPositionStays: false);
             _entires.Add(levelEntry);
         }
-        levelEntry.gameObject.SetActive(value: true);
+        levelEntry.gameObject.SetActive(true);
         levelEntry.Set(_chapterIndex, levelIndexInChapter);
         if (levelIndexInChapter == levelProgress + 1)
         {
             Quaternion rotation = Quaternion.Euler(0f, 0f, 242f);
             Vector3 s = new Vector3(-1f, 1f, 1f);
-            _sliverKey.gameObject.SetActive(value: true);
+            _sliverKey.gameObject.SetActive(true);
             _sliverKey.transform.SetParent(levelEntry.transform, worldPositionStays: false);
             _sliverKey.transform.localPosition = new Vector3(85f, -106f, 0f);
             _sliverKey.transform.localRotation = rotation;
@@ -119,7 +119,7 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
         }
         else if (_sliverKey.transform.parent == levelEntry.transform)
         {
-            _sliverKey.gameObject.SetActive(value: false);
+            _sliverKey.gameObject.SetActive(false);
         }
     }
 
@@ -134,7 +134,7 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
         AppConfig.ChapterConfig chapterConfig = AppConfig.GetChapterConfig(_chapterIndex);
         int levelIndexInChapter = 0;
         int levelProgress = AppData.GetLevelProgress(_chapterIndex);
-        _sliverKey.gameObject.SetActive(value: false);
+        _sliverKey.gameObject.SetActive(false);
         for (int i = chapterConfig.fromLevelIndex; i <= chapterConfig.toLevelIndex; i++)
         {
             RefreshEntry(levelIndexInChapter);
@@ -142,13 +142,13 @@ public class PageLevel : MonoBehaviour, IPagePostEnterHandler, IUIVisibleHandler
         }
         for (int j = levelIndexInChapter; j < _entires.Count; j++)
         {
-            _entires[j].gameObject.SetActive(value: false);
+            _entires[j].gameObject.SetActive(false);
         }
         _title.text = XLocalize.Localize.GetValueFormat("chapter_title", _chapterIndex + 1);
         StarCountInfo starCountInfo = AppData.CalculateTotalStar(_chapterIndex);
         _starCount.text = starCountInfo.star + "/" + starCountInfo.totalStar;
         _starFill.fillAmount = starCountInfo.star * 1f / starCountInfo.totalStar;
         _chapterProgressBar.Show(_chapterIndex);
-        TutorialController.SetStateActive("PageLevel", active: true);
+        TutorialController.SetStateActive("PageLevel", true);
     }
 }

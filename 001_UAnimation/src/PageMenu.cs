@@ -17,7 +17,7 @@ public class PageMenu : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 
 	public void OnPagePostEnter(PageTranscationContext ctx)
 	{
-		EnterData enterData = (_data = (ctx.userData as EnterData));
+		_data = ctx.userData as EnterData;
 	}
 
 	public void OnUIFocusChanged(bool focused)
@@ -41,7 +41,7 @@ public class PageMenu : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 	{
 		buttonStart.onClick.AddListener(delegate
 		{
-			this.GetScene().RemovePageAsync(base.name);
+			this.GetScene().RemovePageAsync(name);
 			if (_data.onStart != null)
 			{
 				_data.onStart();

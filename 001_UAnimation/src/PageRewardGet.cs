@@ -43,13 +43,13 @@ public class PageRewardGet : MonoBehaviour, IPagePostEnterHandler
 	{
 		_mask.onClick.AddListener(delegate
 		{
-			this.GetScene().RemovePageAsync(base.name);
+			this.GetScene().RemovePageAsync(name);
 		});
 	}
 
 	private void ShowRadial()
 	{
-		_radial.SetActive(value: true);
+		_radial.SetActive(true);
 		Tween.Make(_radial).ScaleTo(new Vector3(1f, 1f, 1f)).Duration(0.5f)
 			.Go();
 	}
@@ -57,7 +57,7 @@ public class PageRewardGet : MonoBehaviour, IPagePostEnterHandler
 	public void OnPagePostEnter(PageTranscationContext ctx)
 	{
 		EnterData enterData = ctx.userData as EnterData;
-		_radial.SetActive(value: false);
+		_radial.SetActive(false);
 		_radial.transform.localScale = new Vector3(0f, 0f, 1f);
 		if (enterData.rewardType == AppConfig.RewardType.Character)
 		{
@@ -69,7 +69,7 @@ public class PageRewardGet : MonoBehaviour, IPagePostEnterHandler
 				_man.transform.localScale = Vector3.one;
 				_man.gameObject.AddComponent<RendererSorterWithCanvas>();
 			}
-			_man.gameObject.SetActive(value: true);
+			_man.gameObject.SetActive(true);
 			_man.SetModel(enterData.nameID);
 			_man.transform.localScale = new Vector3(3f, 3f, 1f) * 3f;
 			_man.transform.localPosition = new Vector3(0f, 400f, 0f);
@@ -90,7 +90,7 @@ public class PageRewardGet : MonoBehaviour, IPagePostEnterHandler
 				_dropItem.transform.SetParent(_objectNode, worldPositionStays: false);
 				_dropItem.transform.localPosition = new Vector3(0f, 0f, 0f);
 			}
-			_dropItem.gameObject.SetActive(value: true);
+			_dropItem.gameObject.SetActive(true);
 			_dropItem.Set(enterData.nameID, 1);
 			_dropItem.transform.localScale = Vector3.zero;
 			Tween.Make(_dropItem.gameObject).ScaleTo(Vector3.one).Duration(0.5f)
@@ -106,7 +106,7 @@ public class PageRewardGet : MonoBehaviour, IPagePostEnterHandler
 				_puzzleItem.transform.SetParent(_objectNode, worldPositionStays: false);
 				_puzzleItem.transform.localPosition = new Vector3(0f, 0f, 0f);
 			}
-			_puzzleItem.gameObject.SetActive(value: true);
+			_puzzleItem.gameObject.SetActive(true);
 			_puzzleItem.SetCharaName(enterData.nameID);
 			_puzzleItem.transform.localScale = Vector3.zero;
 			Tween.Make(_puzzleItem.gameObject).ScaleTo(Vector3.one).Duration(0.5f)

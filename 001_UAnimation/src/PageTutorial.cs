@@ -207,7 +207,6 @@ public class PageTutorial : MonoBehaviour, IPagePostEnterHandler
 
         var canvas = dialog.GetComponentInParent<Canvas>().rootCanvas;
         var uiRect = canvas.transform as RectTransform;
-        var camera = canvas.worldCamera;
         var matrix = uiRect.worldToLocalMatrix * dialog.localToWorldMatrix;
 
         var dialogCenter = matrix.MultiplyPoint3x4(Vector3.zero);
@@ -217,10 +216,9 @@ public class PageTutorial : MonoBehaviour, IPagePostEnterHandler
         if (tapTransform)
         {
             var tapCenter = (Vector2)dialog.worldToLocalMatrix.MultiplyPoint3x4(tapTransform.position);
-            var tapSize = (Vector2)tapTransform.rect.size;
+            var tapSize = tapTransform.rect.size;
             var tapMin = tapCenter - tapSize / 2f;
             var tapMax = tapCenter + tapSize / 2f;
-            var tapRectNow = Rect.MinMaxRect(tapMin.x, tapMin.y, tapMax.x, tapMax.y);
             if (dialogRect.Contains(tapMin) || dialogRect.Contains(tapMax))
             {
                 if (dialogCenter.y < 0)

@@ -51,7 +51,7 @@ public class PageWheel : MonoBehaviour, IPagePostEnterHandler, IUIFocusHandler
 		{
 			if (!_spinRunning)
 			{
-				this.GetScene().RemovePageAsync(base.name);
+				this.GetScene().RemovePageAsync(name);
 			}
 		});
 		timeCounter.onEnd += delegate

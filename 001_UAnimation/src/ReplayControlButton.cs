@@ -28,7 +28,7 @@ public class ReplayControlButton : MonoBehaviour
 
 	private void Start()
 	{
-		base.GetComponent<Button>().onClick.AddListener(delegate
+		GetComponent<Button>().onClick.AddListener(delegate
 		{
 			if (_end)
 			{

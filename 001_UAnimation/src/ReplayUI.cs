@@ -69,7 +69,7 @@ public class ReplayUI : MonoBehaviour
 	{
 		Camera worldCamera = GetComponentInParent<Canvas>().rootCanvas.worldCamera;
 		Vector2 point = RectTransformUtility.WorldToScreenPoint(worldCamera, worldPosition);
-		if (RectTransformUtility.ScreenPointToLocalPointInRectangle(base.transform.parent as RectTransform, point, worldCamera, out var localPoint))
+		if (RectTransformUtility.ScreenPointToLocalPointInRectangle(transform.parent as RectTransform, point, worldCamera, out var localPoint))
 		{
 			return localPoint;
 		}
@@ -80,11 +80,10 @@ public class ReplayUI : MonoBehaviour
 	public void Show(ReplayManager.Replay replay, StageRenderer stage, Action onRestart, Action onBack)
 	{
 		_onRestart = onRestart;
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		_isFirstPlay = true;
 		_playButton.Reset();
-		Vector2 center = stage.center;
-		_playButton.transform.localPosition = ConvertWorldPositionToLocal(center);
+		_playButton.transform.localPosition = ConvertWorldPositionToLocal(stage.center);
 		_playButton.transform.localScale = Vector3.zero;
 		Tween.Make(_playButton.gameObject).ScaleTo(Vector3.one).Duration(0.5f)
 			.Ease(Tween.EaseFunc.EaseOutBack)
@@ -92,7 +91,7 @@ public class ReplayUI : MonoBehaviour
 		_replay = replay;
 		_stage = stage;
 		_stepIndex = 0;
-		_endButton.gameObject.SetActive(value: false);
+		_endButton.gameObject.SetActive(false);
 		_onBack = onBack;
 	}
 
@@ -122,7 +121,7 @@ public class ReplayUI : MonoBehaviour
 	{
 		_playButton.AsEnd();
 		_isFirstPlay = true;
-		_endButton.gameObject.SetActive(value: true);
+		_endButton.gameObject.SetActive(true);
 	}
 
 	private bool isEnd => _stepIndex >= _replay.stepCount;

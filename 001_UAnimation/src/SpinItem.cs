@@ -11,17 +11,15 @@ public class SpinItem : MonoBehaviour
 	{
 		if (cfg.type == AppConfig.RewardType.Puzzle)
 		{
-			Sprite sprite = ResManager.LoadCharacterIcon(cfg.nameID);
-			icon.sprite = sprite;
+			icon.sprite = ResManager.LoadCharacterIcon(cfg.nameID);
 			AppConfig.CharacterConfig characterConfig = AppConfig.GetCharacterConfig(cfg.nameID);
-			puzzleIcon.gameObject.SetActive(value: true);
+			puzzleIcon.gameObject.SetActive(true);
 			puzzleIcon.color = characterConfig.color;
 		}
 		else if (cfg.type == AppConfig.RewardType.Tool)
 		{
-			Sprite sprite2 = ToolConfigs.LoadToolIcon(cfg.nameID);
-			icon.sprite = sprite2;
-			puzzleIcon.gameObject.SetActive(value: false);
+			icon.sprite = ToolConfigs.LoadToolIcon(cfg.nameID);
+			puzzleIcon.gameObject.SetActive(false);
 		}
 	}
 }

@@ -320,8 +320,7 @@ public class StageRenderer : MonoBehaviour
         {
             sb.Append(ch);
         }
-        var text = sb.ToString();
-        return text;
+        return sb.ToString();
     }
 
     public Vector2Int? PickTileIndex(Vector2 worldPosition)

@@ -59,8 +59,7 @@ public class WheelConfigs
 		List<WheelItem> list = new List<WheelItem>();
 		for (int i = 0; i < count; i++)
 		{
-			WheelItem item2 = randomPie.Random();
-			list.Add(item2);
+			list.Add(randomPie.Random());
 		}
 		return list;
 	}

@@ -39,8 +39,7 @@ namespace UAnimation {
                         return new Tween.EaseFunction(Tween.EaseFunc.EaseLinear);
                     }
 
-                    var easeFunc = (Tween.EaseFunction)System.Delegate.CreateDelegate(typeof(Tween.EaseFunction), method);
-                    return easeFunc;
+                    return (Tween.EaseFunction)System.Delegate.CreateDelegate(typeof(Tween.EaseFunction), method);
                 }
                 else {
                     if (curve == null) {

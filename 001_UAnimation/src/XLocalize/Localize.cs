@@ -249,8 +249,7 @@ namespace XLocalize
             var decoder = _decoderMap[format];
             if (asset != null)
             {
-                string content = asset.text;
-                return decoder(content);
+                return decoder(asset.text);
             }
             return null;
         }
@@ -304,8 +303,7 @@ namespace XLocalize
         public static TextAsset ResourcesLoader(string path)
         {
             path = Path.GetDirectoryName(path) + @"/" + Path.GetFileNameWithoutExtension(path);
-            var value = Resources.Load<TextAsset>(path);
-            return value;
+            return Resources.Load<TextAsset>(path);
         }
     }
 

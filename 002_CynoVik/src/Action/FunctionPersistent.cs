@@ -112,8 +112,7 @@ namespace CynoVik.Action
                 // gives 42, and unparsable text gives the default, 0.
                 try
                 {
-                    object val = Convert.ChangeType(_json, t, CultureInfo.InvariantCulture);
-                    value = val;
+                    value = Convert.ChangeType(_json, t, CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {

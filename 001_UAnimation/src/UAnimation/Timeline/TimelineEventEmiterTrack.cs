@@ -14,7 +14,6 @@ namespace UAnimation.Timeline {
             var playable = (Playables.ScriptPlayable<TimelineEventBehaviour>)base.CreatePlayable(graph, gameObject, clip);
             var emiter = clip.asset as TimelineEventEmiter;
             emiter.clip = clip;
-            var director = gameObject.GetComponent<Playables.PlayableDirector>();
             var behav = playable.GetBehaviour();
             behav.clipDuration = (float)clip.duration;
             return playable;

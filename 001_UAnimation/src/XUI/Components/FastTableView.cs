@@ -64,7 +64,6 @@ namespace XUI.Components
         protected override void DeterminVisibleItemIndexes(Rect pixelVisibleRect, List<int> indexes)
         {
             var rowRange = DeterminVisibleRangeIndex(pixelVisibleRect);
-            var layoutParams = this._layoutParams;
             var columnCount = _itemCountPerLine;
             for (int ri = (int)rowRange.yMin; ri < (int)rowRange.yMax; ri++)
             {
@@ -91,9 +90,7 @@ namespace XUI.Components
 
             var itemSize = this._layoutParams.itemSize;
             var interval = this._layoutInterval;
-            var paddingRight = this._layoutParams.paddingRight;
             var paddingLeft = this._layoutParams.paddingLeft;
-            var paddingBottom = this._layoutParams.paddingBottom;
 
             int startColumn = Mathf.FloorToInt((visibleRect.position.x - paddingLeft + interval.x) / (itemSize.x + interval.x));
             if (startColumn < 0)
@@ -121,7 +118,7 @@ namespace XUI.Components
             int lastOverrideLine = -1;
             float beginY = currentY;
             int startRow = -1;
-            int endColumn = -1;
+            int endRow = -1;
             bool startDetermined = false;
             bool endDetermined = false;
 
@@ -142,12 +139,11 @@ namespace XUI.Components
                     }
                     startRow = lastOverrideLine + 1 + visibleRowCount;
                 }
-                // endColumn holds the last visible row index, not a column.
                 if (!endDetermined && currentY >= visibleRect.yMax)
                 {
                     endDetermined = true;
-                    int visibleRowCount = Mathf.FloorToInt((visibleRect.yMax - beginY) / (itemSize.y + interval.y)) * 1;
-                    endColumn = lastOverrideLine + 1 + visibleRowCount;
+                    int visibleRowCount = Mathf.FloorToInt((visibleRect.yMax - beginY) / (itemSize.y + interval.y));
+                    endRow = lastOverrideLine + 1 + visibleRowCount;
                     break;
                 }
                 // GetLineHeight also refreshes this line's height if it is dirty.
@@ -166,7 +162,7 @@ namespace XUI.Components
                 if (!endDetermined && currentY >= visibleRect.yMax)
                 {
                     endDetermined = true;
-                    endColumn = currentOverrideLine;
+                    endRow = currentOverrideLine;
                     break;
                 }
                 lastOverrideLine = currentOverrideLine;
@@ -177,12 +173,12 @@ namespace XUI.Components
             {
                 startRow = 0;
             }
-            if (endColumn < 0)
+            if (endRow < 0)
             {
-                endColumn = lineCount - 1;
+                endRow = lineCount - 1;
             }
-            // endColumn is inclusive, hence the + 1.
-            return new Rect(startColumn, startRow, visibleColumnCount, endColumn + 1 - startRow);
+            // endRow is inclusive, hence the + 1.
+            return new Rect(startColumn, startRow, visibleColumnCount, endRow + 1 - startRow);
         }
 
         /// <summary>
@@ -192,11 +188,7 @@ namespace XUI.Components
         /// </summary>
         public void OverrideItemSize(int index, Vector2 size)
         {
-            var layoutParams = this._layoutParams;
-            var itemSize = layoutParams.itemSize;
-
-            // Both operands are ints, so this is already an integer division.
-            int lineIndex = Mathf.FloorToInt((float)(index / _itemCountPerLine));
+            int lineIndex = index / _itemCountPerLine;
             float height = 0f;
             if (flexDirection == FlexDirection.TopToBottom || flexDirection == FlexDirection.BottomToTop)
             {
@@ -293,16 +285,14 @@ namespace XUI.Components
             {
                 return _overrideLineHeight[lineIndex];
             }
-            var layoutParams = this._layoutParams;
-            float result = layoutParams.itemSize.y;
-            return result;
+            return _layoutParams.itemSize.y;
         }
 
         private Vector2 CalculateItemPosition(int index)
         {
             var layoutParams = this._layoutParams;
             var itemSize = layoutParams.itemSize;
-            int lineIndex = Mathf.FloorToInt((float)(index / _itemCountPerLine));
+            int lineIndex = index / _itemCountPerLine;
             int currentColumn = index % _itemCountPerLine;
             float x = layoutParams.paddingLeft + currentColumn * (itemSize.x + _layoutInterval.x) + itemSize.x / 2;
             float y = layoutParams.paddingBottom;
@@ -313,10 +303,7 @@ namespace XUI.Components
                 y += _layoutInterval.y;
             }
             y += GetLineHeight(lineIndex) / 2;
-            float xx = y;
-
-            var result = layoutParams.convertToContentSpace(new Vector2(x, xx));
-            return result;
+            return layoutParams.convertToContentSpace(new Vector2(x, y));
         }
 
         /// <summary>
@@ -409,14 +396,14 @@ namespace XUI.Components
             var currentOverrideLines = _overrideLineHeight.Keys;
             var layoutParams = this._layoutParams;
             var itemSize = layoutParams.itemSize;
-            int clickedLineIndex = Mathf.FloorToInt(index * 1.0f / _itemCountPerLine);
+            int lineIndex = Mathf.FloorToInt(index * 1.0f / _itemCountPerLine);
 
             float calculatedHeight = 0f;
 
             int lastOverrideLine = -1;
             foreach (var currentOverrideLine in currentOverrideLines)
             {
-                if (currentOverrideLine >= clickedLineIndex)
+                if (currentOverrideLine >= lineIndex)
                 {
                     break;
                 }
@@ -425,12 +412,12 @@ namespace XUI.Components
                 lastOverrideLine = currentOverrideLine;
             }
 
-            if (lastOverrideLine < clickedLineIndex - 1)
+            if (lastOverrideLine < lineIndex - 1)
             {
-                calculatedHeight += (clickedLineIndex - 1 - lastOverrideLine) * itemSize.y;
+                calculatedHeight += (lineIndex - 1 - lastOverrideLine) * itemSize.y;
             }
 
-            calculatedHeight += layoutParams.paddingBottom + clickedLineIndex * _layoutInterval.y;
+            calculatedHeight += layoutParams.paddingBottom + lineIndex * _layoutInterval.y;
             return calculatedHeight;
         }
 
