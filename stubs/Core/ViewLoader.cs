@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 namespace UnityEngine
 {
     /// <summary>
-    /// Reads the JSON views (conventions, "Views") into objects built as assets: no life cycle until spawned.
+    /// Reads the JSON views (README, "Views") into objects built as assets: no life cycle until spawned.
     /// </summary>
     internal static class ViewLoader
     {
