@@ -68,7 +68,7 @@ static class Jobs
 public class GameJobsMap
 {
     [Fact]
-    public void Job01_BootConfiguresServicesAndOpensMenuOverMap()
+    public void BootConfiguresServicesAndOpensMenuOverMap()
     {
         var o = Jobs.Run("screen", Play.NewSaveFolder(), "zh_CN.UTF-8");
         Jobs.Has(o[0], "[Umeng] start: appKey", "mainLanguage = Chinese", "at " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 12:00:00");
@@ -79,7 +79,7 @@ public class GameJobsMap
     }
 
     [Fact]
-    public void Job02_MenuStartsAndExitDialogKeepsOrQuits()
+    public void MenuStartsAndExitDialogKeepsOrQuits()
     {
         var o = Jobs.Run("key Escape;dialog negative;click buttonStart;screen;key Escape;dialog negative;click exitButton;dialog positive;screen", Jobs.Seed());
         Assert.Contains("dialog shown: \"Message\" - \"Do you want to quit the game?\"", o[1]);
@@ -93,7 +93,7 @@ public class GameJobsMap
     }
 
     [Fact]
-    public void Job03_ChapterMapShowsProgressAndOpensLevels()
+    public void ChapterMapShowsProgressAndOpensLevels()
     {
         var folder = Jobs.Seed("\"ChapterProgress\":2,\"LevelProgressInChapter_0\":12,\"LevelProgressInChapter_1\":3", Jobs.Stars(0, 2));
         var o = Jobs.Run("click buttonStart;screen;tap 590 340;screen", folder);
@@ -103,7 +103,7 @@ public class GameJobsMap
     }
 
     [Fact]
-    public void Job04_UnlockNextChapterWithKeyOrVideo()
+    public void UnlockNextChapterWithKeyOrVideo()
     {
         var folder = Jobs.Seed("\"ToolCount_KeyGold\":1");
         var o = Jobs.Run("click buttonStart;tap 840 530;screen;tap 590 340;screen;click watchAnswerButton;screen;tap 840 530;screen;click watchAnswerButton;screen;tap 840 530;screen;click watchAnswerButton;screen", folder);
@@ -119,9 +119,9 @@ public class GameJobsMap
         Assert.Contains("\"ChapterProgress\": 2", Play.Prefs(folder));
     }
 
-    /// <summary>Jobs 4 and 6 once the main scene is loaded again: a locked chapter or level opens one dialog, from the pages now shown.</summary>
+    /// <summary>Once the main scene is loaded again, a locked chapter or level opens one dialog, from the pages now shown.</summary>
     [Fact]
-    public void Job04_06_LockedClicksAfterSceneReload()
+    public void LockedClicksAfterSceneReload()
     {
         InProcess.Fresh();
         InProcess.LoadGameData();
@@ -150,7 +150,7 @@ public class GameJobsMap
     }
 
     [Fact]
-    public void Job05_LevelListShowsChapterStateAndGoesBack()
+    public void LevelListShowsChapterStateAndGoesBack()
     {
         var folder = Jobs.Seed("\"ChapterProgress\":12,\"LastChapterIndex\":0,\"LevelProgressInChapter_0\":4", "\"0\":1,\"1\":7,\"2\":100,\"3\":6");
         var o = Jobs.Run("click buttonStart;tap 290 150;screen;click backButton;screen;scroll backgroundSroll 0.5;tap 590 1745;screen", folder);
@@ -165,7 +165,7 @@ public class GameJobsMap
     }
 
     [Fact]
-    public void Job06_UnlockNextLevelWithSilverKey()
+    public void UnlockNextLevelWithSilverKey()
     {
         var folder = Jobs.Seed();
         var o = Jobs.Run("click buttonStart;tap 290 150;tap 660 1400;screen;tap 420 1400;screen;click watchAnswerButton;screen", folder);

@@ -14,7 +14,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job12_DailySpinGrantsOneDrawnRewardADay()
+    public void DailySpinGrantsOneDrawnRewardADay()
     {
         var folder = Jobs.Seed("\"chara_store_Pimento\":\"" + Owned + "\"");
         var o = Jobs.Run("click buttonStart;click dailySpinButton;screen;click buttonSpin;wait 5;screen;click mask;click buttonSpin;wait 5;screen", folder);
@@ -34,7 +34,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job13_ComposeAndEquipCharacter()
+    public void ComposeAndEquipCharacter()
     {
         var folder = Jobs.Seed("\"chara_store_Pimento\":\"{\\\"owned\\\":false,\\\"puzzleCount\\\":12}\"");
         var o = Jobs.Run("click buttonStart;screen;click charactersShopButton;screen;tap 780 1280;click mask;screen;tap 780 1280;screen;click closeButton;tap 290 150;tap 180 1400;screen", folder);
@@ -53,7 +53,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job14_RewardPageShowsCharacterAndTool()
+    public void RewardPageShowsCharacterAndTool()
     {
         var folder = Jobs.Seed("\"chara_store_Pimento\":\"{\\\"owned\\\":false,\\\"puzzleCount\\\":10}\",\"chara_store_Rice\":\"" + Owned + "\",\"chara_store_Doobu\":\"" + Owned + "\",\"chara_store_Salary\":\"" + Owned + "\"");
         var o = Jobs.Run("click buttonStart;click charactersShopButton;tap 780 1280;screen;click mask;click closeButton;click dailySpinButton;click buttonSpin;wait 5;screen", folder);
@@ -65,7 +65,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job15_SoundMuteIsShownAndKeptAcrossRestarts()
+    public void SoundMuteIsShownAndKeptAcrossRestarts()
     {
         var folder = Jobs.Seed();
         var o = Jobs.Run("click buttonStart;click soundButton;screen", folder);
@@ -78,7 +78,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job16_PressingTippedElementShowsTipUntilRelease()
+    public void PressingTippedElementShowsTipUntilRelease()
     {
         var o = Jobs.Run("click buttonStart;tap 290 150;down chapterProgressBar/MilestoneChest(Clone);screen;up chapterProgressBar/MilestoneChest(Clone);screen", Jobs.Seed());
         Assert.Contains("DialogTip(Clone)\n    box UI/Common/tip_bg.png @(830,650)\n      text \"Collect 36 stars to open this chest.\"", o[4]);
@@ -86,7 +86,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job17_TutorialStepsRunOnceInOrder()
+    public void TutorialStepsRunOnceInOrder()
     {
         var folder = Play.NewSaveFolder();
         var o = Jobs.Run("click buttonStart;screen;tap 540 960;screen;tap 290 150;screen;tap 180 1400;screen;tap 540 960;screen;tap 440 1210;screen", folder);
@@ -107,7 +107,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job18_BannerPastFirstLevelAndRewardVideoForAnswer()
+    public void BannerPastFirstLevelAndRewardVideoForAnswer()
     {
         var o = Jobs.Run("click buttonStart;tap 290 150;tap 180 1400;click backButton;tap 420 1400;click buttonAnswer;click closeButton;click buttonAnswer;screen;click watchAnswerButton;screen;click backButton;click backButton",
             Jobs.Seed("\"LevelProgressInChapter_0\":2,\"ToolCount_StarCoin\":0"));
@@ -121,7 +121,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job19_ErrorsAndLifeCycleReachAnalytics()
+    public void ErrorsAndLifeCycleReachAnalytics()
     {
         var o = Jobs.Run("pause;resume;quit", Jobs.Seed("\"tu_completed\":\"x\"", null, false));
         Jobs.Has(o[0], "[Unity Analytics] event Error {condition: JsonException", "[Umeng] event Error {condition: JsonException");
@@ -131,7 +131,7 @@ public class GameJobsMore
     }
 
     [Fact]
-    public void Job20_DialogMessageOpensByNameAndClosesOnItsButton()
+    public void DialogMessageOpensByNameAndClosesOnItsButton()
     {
         InProcess.Fresh();
         InProcess.LoadGameData();

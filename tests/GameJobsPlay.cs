@@ -7,7 +7,7 @@ public class GameJobsPlay
     const string Pass1 = "tap 440 1210;tap 540 1210;tap 640 1210;";
 
     [Fact]
-    public void Job07_WalkPushRevertResetAndPassLevel()
+    public void WalkPushRevertResetAndPassLevel()
     {
         var folder = Jobs.Seed();
         var o = Jobs.Run(Level1 + "tap 640 1110;screen;wait 1;screen;click buttonRevert;screen;tap 440 1210;tap 540 1110;tap 540 1210;tap 240 1210;tap 540 600;screen;click buttonReset;screen;" + Pass1 + "screen", folder);
@@ -27,7 +27,7 @@ public class GameJobsPlay
     }
 
     [Fact]
-    public void Job08_EndOfLevelOpensEarnedChestThenResetsAndEndsChapter()
+    public void EndOfLevelOpensEarnedChestThenResetsAndEndsChapter()
     {
         var folder = Jobs.Seed("\"LevelProgressInChapter_0\":11,\"reward_0_0\":1,\"reward_0_1\":1", Jobs.Stars(0, 10));
         var solve = Jobs.Solve(11);
@@ -53,7 +53,7 @@ public class GameJobsPlay
     }
 
     [Fact]
-    public void Job09_MilestoneChestGrantsRewardsOfUnownedCharacters()
+    public void MilestoneChestGrantsRewardsOfUnownedCharacters()
     {
         var folder = Jobs.Seed("\"reward_0_0\":1,\"chara_store_Pimento\":\"{\\\"owned\\\":true,\\\"puzzleCount\\\":0}\"", Jobs.Stars(0, 7));
         var o = Jobs.Run("click buttonStart;tap 290 150;tap 940 400;screen;tap 673 400;wait 3;screen;click mask;screen", folder);
@@ -70,7 +70,7 @@ public class GameJobsPlay
     }
 
     [Fact]
-    public void Job10_AnswerCostsStarCoinAndReplaysWithControls()
+    public void AnswerCostsStarCoinAndReplaysWithControls()
     {
         var folder = Jobs.Seed("\"LevelProgressInChapter_0\":11");
         var o = Jobs.Run("click buttonStart;tap 290 150;tap 900 920;click buttonAnswer;screen;click watchAnswerButton;click playButton;click playButton;screen;wait 2;screen;click playButton;wait 20;screen;click playButton;screen;click endButton;screen;click buttonAnswer;screen", folder);
@@ -88,7 +88,7 @@ public class GameJobsPlay
     }
 
     [Fact]
-    public void Job11_PassedLevelShowsEndStateAndMyReplay()
+    public void PassedLevelShowsEndStateAndMyReplay()
     {
         var o = Jobs.Run(Level1 + Pass1 + "wait 2;click buttonMenu;screen;tap 180 1400;screen;click buttonMyReplay;click playButton;wait 2;screen", Jobs.Seed());
         Jobs.Has(o[9], "LevelEntry(Clone) UI/Level/level_normal.png @(180,1400)", "starCount \"3/36\"", "level_current.png @(420,1400)");

@@ -65,9 +65,9 @@ public class LibraryJobsTests
 
     static int X(string screen, string name) => int.Parse(Regex.Match(screen, " " + name + @" [^@\n]*@\((\d+),").Groups[1].Value);
 
-    /// <summary>Job 21: an object moves along WayPoints eased by a CustomEase curve and Go's callback runs at the end.</summary>
+    /// <summary>An object moves along WayPoints eased by a CustomEase curve and Go's callback runs at the end.</summary>
     [Fact]
-    public void Job21_TweenAlongWayPoints()
+    public void TweenAlongWayPoints()
     {
         var s = Screens(_examples.Value);
         Assert.InRange(X(s[0], "WayMover"), 141, 939);
@@ -76,9 +76,9 @@ public class LibraryJobsTests
         Assert.Contains("WayMover #FF8000FF @(940,140)", s[1]);
     }
 
-    /// <summary>Job 22: timeline tracks drive a TweenPlayer, fire the receiver's events and play a nested director.</summary>
+    /// <summary>Timeline tracks drive a TweenPlayer, fire the receiver's events and play a nested director.</summary>
     [Fact]
-    public void Job22_TimelineDrivesTweenPlayersAndEvents()
+    public void TimelineDrivesTweenPlayersAndEvents()
     {
         var s = Screens(_examples.Value);
         Assert.InRange(X(s[0], "NestedBox"), 141, 939);
@@ -89,18 +89,18 @@ public class LibraryJobsTests
         Assert.True(log.IndexOf("] Active:ShowStar") < log.IndexOf("Deactive:ShowStar") && log.IndexOf("Deactive:ShowStar") < log.IndexOf("ShowStar: clip ended"));
     }
 
-    /// <summary>Job 23: an EnumableUnityEvents entry runs its persisted call, then its runtime listener.</summary>
+    /// <summary>An EnumableUnityEvents entry runs its persisted call, then its runtime listener.</summary>
     [Fact]
-    public void Job23_EnumableEventsPersistedThenRuntime()
+    public void EnumableEventsPersistedThenRuntime()
     {
         var log = _examples.Value;
         var persisted = log.IndexOf("Tapped: persisted call");
         Assert.True(persisted > log.IndexOf("> click buttonInvoke") && persisted < log.IndexOf("Tapped: runtime listener"));
     }
 
-    /// <summary>Job 24: strings load with the English fallback, format (null without their arguments), decode asynchronously and reach a LocalizedText.</summary>
+    /// <summary>Strings load with the English fallback, format (null without their arguments), decode asynchronously and reach a LocalizedText.</summary>
     [Fact]
-    public void Job24_Localize()
+    public void LocalizeLoadsFormatsDecodesAndFillsText()
     {
         InProcess.Fresh();
         Localize.Config(new LocalizeConfig { mainLanguage = "Japanese", fallbackLanguages = new[] { "English" }, assetsDir = "Assets/Game/Arts/Strings", format = "csv", loader = path => UnityEditor.AssetDatabase.LoadAssetAtPath<TextAsset>(path) });
@@ -124,9 +124,9 @@ public class LibraryJobsTests
         Assert.Equal("Gold Key", done["tool_gold_key"]);
     }
 
-    /// <summary>Job 25: a RedDotView shows its node while its id or a child id is dirty.</summary>
+    /// <summary>A RedDotView shows its node while its id or a child id is dirty.</summary>
     [Fact]
-    public void Job25_RedDotView()
+    public void RedDotViewShowsWhileDirty()
     {
         InProcess.Fresh();
         var go = new GameObject("dot");
@@ -145,9 +145,9 @@ public class LibraryJobsTests
         Assert.True(mark.activeSelf);
     }
 
-    /// <summary>Job 26: the table shows only the visible items of its data, and the last ones once scrolled to the end.</summary>
+    /// <summary>The table shows only the visible items of its data, and the last ones once scrolled to the end.</summary>
     [Fact]
-    public void Job26_FastTableViewShowsVisibleItems()
+    public void FastTableViewShowsVisibleItems()
     {
         var s = Screens(_examples.Value);
         Assert.Equal(6, Regex.Matches(s[0], "TableItem").Count);
@@ -157,17 +157,17 @@ public class LibraryJobsTests
         Assert.DoesNotContain("\"Item 0\"", s[2]);
     }
 
-    /// <summary>Job 27: the TileImage fits whole tiles of its sprite across its width.</summary>
+    /// <summary>The TileImage fits whole tiles of its sprite across its width.</summary>
     [Fact]
-    public void Job27_TileImageTiles()
+    public void TileImageTiles()
     {
         Assert.Contains("TileImage: 4 tiles", _examples.Value);
         Assert.Contains("TileImage @(540,340)", Screens(_examples.Value)[0]);
     }
 
-    /// <summary>Job 28: the tutorial view picks up buttons, cuts culls, passes taps in its pass rect and hides on button1.</summary>
+    /// <summary>The tutorial view picks up buttons, cuts culls, passes taps in its pass rect and hides on button1.</summary>
     [Fact]
-    public void Job28_TutorialView()
+    public void TutorialViewPicksCutsPassesAndHides()
     {
         var log = Play.Run("click buttonShowTutorial;screen;click buttonInvoke;click button1;screen", scene: "Examples");
         var s = Screens(log);
@@ -180,9 +180,9 @@ public class LibraryJobsTests
         Assert.Contains("buttonInLayout @(870,1760)", s[1]);
     }
 
-    /// <summary>Job 29: GDT adapters load, show (once, when asked twice) and hide a banner and play a reward video through the SDK; dummies answer at once.</summary>
+    /// <summary>GDT adapters load, show (once, when asked twice) and hide a banner and play a reward video through the SDK; dummies answer at once.</summary>
     [Fact]
-    public void Job29_GDTAdapters()
+    public void GDTAdapters()
     {
         InProcess.Fresh();
         var banner = new GDTBannerAdapter();
