@@ -76,7 +76,7 @@ namespace UAnimation.Timeline
             // Skips near-identical values so held frames don't re-apply the tween.
             if (Math.Abs(t - t0) < 0.0001f)
                 return;
-            tweenPlayer.normalizedTime = (float)(playable.GetTime() / clipDuration);
+            tweenPlayer.normalizedTime = t;
         }
     }
 }
