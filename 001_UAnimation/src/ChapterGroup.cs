@@ -110,7 +110,7 @@ public class ChapterGroup : MonoBehaviour {
 				// GetPosition returns a world position, and both the entry and its path are placed
 				// by it.
 				var position = GetPosition(i);
-				(entry.transform as RectTransform).position = GetPosition(i);
+				(entry.transform as RectTransform).position = position;
 				entry.Set(chapterIndex, chapterIndex <= currentChapterProgress);
 
 				_entries.Add(entry);

@@ -181,12 +181,10 @@ public class StageTouch : MonoBehaviour, IPointerDownHandler,
                 if (walkResult.success)
                 {
                     // Recordstep 
-                    var toPositionID = _stage.astarMap.PositionToID(position);
-
-                    _revertSystem.Walk(manPositionID, toPositionID, walkResult.stepCount);
+                    _revertSystem.Walk(manPositionID, targetPositionID, walkResult.stepCount);
 
 
-                    _recorder.AddStep(LevelAnswers.StepType.Walk, toPositionID);
+                    _recorder.AddStep(LevelAnswers.StepType.Walk, targetPositionID);
                 }
             }
         }

@@ -109,10 +109,9 @@ public class TileImage : MaskableGraphic
         }
         else
         {
-            var rectTrans = (RectTransform)transform;
-            var pivot = rectTrans.pivot;
+            var pivot = rectTransform.pivot;
 
-            var rect = rectTrans.rect;
+            var rect = rectTransform.rect;
             var size = rect.size;
 
             var leftbottom = -size * pivot;

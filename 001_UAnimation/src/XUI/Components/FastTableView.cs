@@ -396,7 +396,7 @@ namespace XUI.Components
             var currentOverrideLines = _overrideLineHeight.Keys;
             var layoutParams = this._layoutParams;
             var itemSize = layoutParams.itemSize;
-            int lineIndex = Mathf.FloorToInt(index * 1.0f / _itemCountPerLine);
+            int lineIndex = index / _itemCountPerLine;
 
             float calculatedHeight = 0f;
 
